@@ -1,0 +1,4 @@
+namespace IXRIRIO.CommonWPFControls
+{
+	public delegate void BeforeBitFieldItemStateChangeEventHandler(object sender, CBeforeBitFieldItemStateChangeEventArgs a_beforeBitFieldItemStateChangedEventArgs);
+}

@@ -1,0 +1,4 @@
+namespace IXRIRIO.CommonWPFControls
+{
+	public delegate void HighlightedIndexChangedEventHandler(object a_sender, CHighlightedIndexChangedEventArgs a_highlightedIndexChangedEventArgs);
+}
