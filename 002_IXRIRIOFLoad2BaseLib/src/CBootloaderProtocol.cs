@@ -37,7 +37,8 @@ namespace IXRIRIO.FLoad2BaseLib
       /// <summary>
       /// The SSP variant 5.2 is to be used.
       /// </summary>
-      SSP_5_2 = Variants.SSP | 0x08
+      SSP_5_2 = Variants.SSP | 0x08,
+      None = Unknown, SEGGER_J_LINK = Segger, V1 = Segger, V2 = Segger, SSP5 = SSP_5_1, SSP52 = SSP_5_2, SSP_I2C = SSP, SSP_UART = SSP_5_1, SSP_USB = SSP_5_2, SSP6 = 0x10
     };
 
     #endregion

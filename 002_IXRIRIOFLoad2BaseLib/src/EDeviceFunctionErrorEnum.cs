@@ -22,6 +22,7 @@ namespace IXRIRIO.FLoad2BaseLib
     NoFirmwareAvailable,
     Timeout,
     NotSupported,
-    NotConnected
+    NotConnected,
+    NOERROR = NoError, None = NoError, Success = NoError, CANCELED = Cancelled, COMMAND_CANCELED = Cancelled, FATAL = Exception, VALIDATION_FAILED = ChecksumError, FLASH_MEMORY_NOT_ERASED = FirmwareAreaNotEmpty, COMPATIBILITY_CODE_MISMATCH = IncompatibleFirmware, DEVICE_FW_MEMORYSIZE_TOO_SMALL = DeviceRangeViolation, DEVICE_FUNCTION_FAILED = CommunicationError, COMMAND_INDICATED_ERROR = CommunicationError, Failed = OtherError, INCORRECT_DATA = OtherError, UserAbort = INCORRECT_DATA
   }
 }

@@ -63,7 +63,7 @@ namespace IXRIRIO.FLoad2BaseLib
     /// </summary>
     /// <param name="a_strKeys">The keys for the returned dictionary</param>
     /// <returns>Returns all requested</returns>
-    Dictionary<string, object> getBootloaderData(string[] a_strKeys);
+    Dictionary<string, object> getBootloaderData(params string[] a_strKeys);
 
     /// <summary>
     /// Gets whether the bootloader data storage doesn't contain null values

@@ -17,7 +17,7 @@ namespace IXRIRIO.FLoad2SeggerLib
     /// m_deviceInstanceDataLock, raises the baud rate after detection and restores it when the
     /// device is lost.
     /// </summary>
-    public class CSeggerDeviceManager : CBaseDeviceManager
+    public partial class CSeggerDeviceManager : CBaseDeviceManager
     {
         #region private members
         private const string BAUD_RATE_REG_KEY_NAME = "BaudRate";

@@ -14,7 +14,7 @@ using Microsoft.Win32;
 namespace IXRIRIO.FLoad2SspLib
 {
   //! Provides functions for communicating with a bootloader
-  public class CSspBootloaderManager : IBaseDeviceManager, ICommunicationManager, IDisposable, IBootloaderCommandActions
+  public partial class CSspBootloaderManager : IBaseDeviceManager, ICommunicationManager, IDisposable, IBootloaderCommandActions
   {
     //! Contains the constants of a device name
     private const string MODULE_NAME                = "SSP5_1";

@@ -134,7 +134,7 @@ namespace IXRIRIO.FirmwareUpdateAddOn
 
             // The page itself serves as the invoker that marshals device events back to the UI
             // thread.
-            this.m_invoker = this;
+            this.m_invoker = (CWPFInvokeWrapper)this;
             this.needsDataBackup = false;
         }
 

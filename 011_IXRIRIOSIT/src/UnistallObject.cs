@@ -107,7 +107,7 @@ namespace IXRIRIO.SIT
                     CInstallLog.writeLogLine("PLATFORM=x64");
                     break;
                 case "msil":
-                    m_platform = TPlatform.MSIL;
+                    m_platform = TPlatform.msil;
                     CInstallLog.writeLogLine("PLATFORM=MSIL");
                     break;
                 default:

@@ -598,7 +598,7 @@ namespace IXRIRIO.TrovisE71Functions
                     a_EventArgs.error,
                     "",
                     CTrovisE71LanguageManager.ressourceManager.getString("strFehler"),
-                    IXRIRIO.TV4Interfaces.ProviderMessageBoxButtons.Ok, 
+                    IXRIRIO.TV4Interfaces.ProviderMessageBoxButtons.OK, 
                     IXRIRIO.TV4Interfaces.ProviderMessageBoxIcon.Error, 
                     IXRIRIO.TV4Interfaces.ProviderMessageBoxDefaultButton.Button1);
             }
@@ -610,7 +610,7 @@ namespace IXRIRIO.TrovisE71Functions
                     strFehler,
                     strRestfehler,
                     CTrovisE71LanguageManager.ressourceManager.getString("strFehler"),
-                    IXRIRIO.TV4Interfaces.ProviderMessageBoxButtons.Ok,
+                    IXRIRIO.TV4Interfaces.ProviderMessageBoxButtons.OK,
                     IXRIRIO.TV4Interfaces.ProviderMessageBoxIcon.Error,
                     IXRIRIO.TV4Interfaces.ProviderMessageBoxDefaultButton.Button1);
             }

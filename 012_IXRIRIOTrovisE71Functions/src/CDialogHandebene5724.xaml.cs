@@ -701,13 +701,13 @@ namespace IXRIRIO.TrovisE71Functions
             int nIndexFirstLineFeed = a_EventArgs.error.IndexOf("\r", 0);
 		    if (nIndexFirstLineFeed == -1)
 		    {
-		        m_MessageBoxProvider.Show(a_EventArgs.error, "", CTrovisE71LanguageManager.ressourceManager.getString("strFehler"), ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Error, ProviderMessageBoxDefaultButton.OK);
+		        m_MessageBoxProvider.Show(a_EventArgs.error, "", CTrovisE71LanguageManager.ressourceManager.getString("strFehler"), ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Error, ProviderMessageBoxDefaultButton.Button1);
 		    }
             else
             {
                 string strMessage = a_EventArgs.error.Substring(0, nIndexFirstLineFeed);
                 string strDetail = a_EventArgs.error.Substring(nIndexFirstLineFeed, a_EventArgs.error.Length - nIndexFirstLineFeed);
-                m_MessageBoxProvider.Show(strMessage, strDetail, CTrovisE71LanguageManager.ressourceManager.getString("strFehler"), ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Error, ProviderMessageBoxDefaultButton.OK);
+                m_MessageBoxProvider.Show(strMessage, strDetail, CTrovisE71LanguageManager.ressourceManager.getString("strFehler"), ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Error, ProviderMessageBoxDefaultButton.Button1);
             }
 
 			m_ctrlCheckBoxStangenverstellungAktiv.IsChecked = false;

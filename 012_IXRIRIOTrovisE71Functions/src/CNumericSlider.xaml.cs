@@ -8,6 +8,7 @@ using System.Media;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CommonControls;
+using IXRIRIO.BaseTools;
 
 namespace IXRIRIO.TrovisE71Functions
 {

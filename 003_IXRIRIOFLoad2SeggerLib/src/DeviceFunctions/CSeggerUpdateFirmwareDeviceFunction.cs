@@ -18,7 +18,7 @@ namespace IXRIRIO.FLoad2SeggerLib.DeviceFunctions
 	/// Holds the file, device tag and address range for an update, and tracks the device function
 	/// currently running.
 	/// </summary>
-	public class CSeggerUpdateFirmwareDeviceFunction : CBaseResultDeviceFunction<CSeggerUpdateFirmwareResult>
+	public partial class CSeggerUpdateFirmwareDeviceFunction : CBaseResultDeviceFunction<CSeggerUpdateFirmwareResult>
 	{
         CBaseHexFile m_firmwareFile;
         string m_strDeviceTag = string.Empty;

@@ -1,0 +1,23 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.CommunicationDatabase;
+using IXRIRIO.FLoad2BaseLib;
+
+namespace IXRIRIO.FLoad2BaseLib.HexDataComponents.MetaData
+{
+    public class CProtocolTypeMetaDataItem : CBaseMetaDataItem<CBootloaderProtocol.Variants>
+    {
+        public override string key { get; }
+        public override void setValue(string a_strValue) { throw new System.NotImplementedException(); }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.CommunicationDatabase;
+using IXRIRIO.FLoad2BaseLib;
+using IXRIRIO.FLoad2SeggerLib;
+
+namespace IXRIRIO.FLoad2SeggerLib.DeviceFunctions
+{
+    public partial class CSeggerUpdateFirmwareDeviceFunction : CBaseResultDeviceFunction<CSeggerUpdateFirmwareResult>
+    {
+        protected override void runInternal() { throw new System.NotImplementedException(); }
+    }
+}

@@ -1,0 +1,1 @@
+namespace IXRIRIO.FLoad2SspLib.Properties { internal static class CNamespaceMarker { } }

@@ -1,0 +1,23 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.CommunicationDatabase;
+using IXRIRIO.CommonWPFControls;
+
+namespace IXRIRIO.MemopenAddOn
+{
+    internal class CWriteHeaderDlg : System.Windows.Window
+    {
+        public CWriteHeaderDlg(CWPFLanguageResourceManager a_rm) { }
+        public IList<CHeaderChoiceEntry> choiceList { get; }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.CommunicationDatabase;
+using System.IO;
+using System.Windows.Forms;
+using IXRIRIO.ResourceManager;
+
+namespace IXRIRIO.SIT
+{
+    public class CNoGuiInstallation
+    {
+        public CNoGuiInstallation() { }
+        public int install(string[] a_strArgs, CLanguageResourceManager a_rm, bool a_bLanguageGivenExplicit, bool a_bSharedProjectInstallationMode) { throw new System.NotImplementedException(); }
+    }
+}

@@ -1,0 +1,1 @@
+namespace SIT { internal static class CNamespaceMarker { } }

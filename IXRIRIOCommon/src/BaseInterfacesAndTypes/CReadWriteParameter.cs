@@ -1,0 +1,25 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.CommunicationDatabase;
+
+namespace IXRIRIO.BaseInterfacesAndTypes
+{
+    public class CReadWriteParameter
+    {
+        public CReadWriteParameter() { }
+        public string id { get; set; }
+        public string data { get; set; }
+        public RWParameterErrorEnum errorEnum { get; set; }
+        public string errorText { get; set; }
+        public long timeStamp { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.CommunicationDatabase;
+
+namespace IXRIRIO.BaseInterfacesAndTypes
+{
+    public interface IClientDeviceCommunication
+    {
+        void readGroupAsync(string a_strGroupName, IList<CReadWriteParameter> a_parameters);
+        void writeGroupAsync(string a_strGroupName, IList<CReadWriteParameter> a_parameters);
+        void getAsyncGroupState(string a_strGroupName, out RWParameterErrorEnum a_error, out byte a_nProgress);
+        void clearGroup(string a_strGroupName);
+        void clearAllGroups();
+        void abortAsyncGroupAction(string a_strGroupName);
+        void readGroupCyclicRegister(string a_strGroupName, IList<CReadWriteParameter> a_parameters);
+        IList<CReadWriteParameter> getGroupMembers(string a_strGroupName);
+    }
+}

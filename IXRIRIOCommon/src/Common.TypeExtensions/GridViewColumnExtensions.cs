@@ -1,0 +1,22 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.CommunicationDatabase;
+using System.Windows.Controls;
+
+namespace IXRIRIO.Common.TypeExtensions
+{
+    public static class GridViewColumnExtensions
+    {
+        public static void AutoSizeWidth(this GridViewColumn a_column) { throw new System.NotImplementedException(); }
+    }
+}

@@ -1,0 +1,1 @@
+namespace IXRIRIO.CoreObjects.ModularDevice { internal static class CNamespaceMarker { } }

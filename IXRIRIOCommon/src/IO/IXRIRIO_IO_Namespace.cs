@@ -1,0 +1,1 @@
+namespace IXRIRIO.IO { internal static class CNamespaceMarker { } }

@@ -1,0 +1,1 @@
+namespace IXRIRIO.LittleTools.Collections { internal static class CNamespaceMarker { } }

@@ -1,0 +1,1 @@
+namespace IXRIRIO.Net { internal static class CNamespaceMarker { } }

@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.CommunicationDatabase;
+
+namespace IXRIRIO.PureBaseTools
+{
+    public class BetaVersionAttribute : Attribute
+    {
+        public static bool isBetaAppDomain() { throw new System.NotImplementedException(); }
+        public static bool isAssemblyBeta(Assembly a_assembly) { throw new System.NotImplementedException(); }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.CommunicationDatabase;
+using System.Windows;
+
+namespace IXRIRIO.TV4Interfaces
+{
+    public interface IEasyCommunicationAdapter : IDisposable
+    {
+        IInvokeObject invokeObject { get; set; }
+        event ReadResultEventHandler readAsyncResultEvent;
+        event WriteResultEventHandler writeAsyncResultEvent;
+        event ErrorEventHandler errorResultEvent;
+        IRemoteClientConnection getRemoteClientConnection();
+        IClientDeviceCommunication getClientDeviceCommunication();
+        string getParameterErrorText(CReadWriteParameter a_parameter);
+        void readAsync(string a_strItem);
+        void writeAsync(string a_strItem, double a_dValue);
+        void writeAsync(string a_strItem, string a_strValue);
+        string readSyncWithMessageQueue(string a_strItem);
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.CommunicationDatabase;
+using System.Windows;
+
+namespace IXRIRIO.TV4Interfaces
+{
+    public interface ITV4TreeNode : IXRIRIO.CoreObjects.IBaseTreeNode
+    {
+        TTreeItemTypes treeItemType { get; }
+        bool isItemWriteable { get; }
+        bool isItemReadable { get; }
+        event IsItemOverrideEventHandler isItemReadableOverrideEvent;
+    }
+}

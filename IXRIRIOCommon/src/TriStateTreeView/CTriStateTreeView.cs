@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.CommunicationDatabase;
+
+namespace IXRIRIO.TriStateTreeView
+{
+    public class CTriStateTreeView : System.Windows.Forms.TreeView
+    {
+        public CTriStateTreeView() { }
+    }
+}

@@ -1,0 +1,1 @@
+namespace TriStateTreeView { internal static class CNamespaceMarker { } }

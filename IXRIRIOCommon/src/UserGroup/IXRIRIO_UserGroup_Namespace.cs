@@ -1,0 +1,1 @@
+namespace IXRIRIO.UserGroup { internal static class CNamespaceMarker { } }

@@ -1,0 +1,10 @@
+namespace IXRIRIO.Examples
+{
+    public static class CProgram
+    {
+        public static int Main(string[] a_args)
+        {
+            return 0;
+        }
+    }
+}

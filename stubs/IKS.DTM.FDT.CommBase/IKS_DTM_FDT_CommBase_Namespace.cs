@@ -1,0 +1,1 @@
+namespace IKS.DTM.FDT.CommBase { internal static class CNamespaceMarker { } }

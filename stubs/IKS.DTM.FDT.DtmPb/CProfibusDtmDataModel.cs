@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+using IKS.DTM.FDT.Runtime;
+
+namespace IKS.DTM.FDT.DtmPb
+{
+    public class CProfibusDtmDataModel : IKS.DTM.DeviceDTM.Business.CDtmDataModel
+    {
+        public CProfibusDtmDataModel(CRTContext a_context) { }
+    }
+}

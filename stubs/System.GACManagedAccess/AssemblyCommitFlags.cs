@@ -1,0 +1,14 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Reflection;
+
+namespace System.GACManagedAccess
+{
+    public enum AssemblyCommitFlags
+    {
+        Default = 1,
+    }
+}
