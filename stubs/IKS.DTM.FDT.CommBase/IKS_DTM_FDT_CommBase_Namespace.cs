@@ -1,1 +1,0 @@
-namespace IKS.DTM.FDT.CommBase { internal static class CNamespaceMarker { } }
