@@ -37,7 +37,7 @@ namespace DtmTests
         {
             CDTM3730_4 dtm = new CDTM3730_4();
 
-            Assert.Equal(Path.GetDirectoryName(typeof(CDTM3730_4).Assembly.Location), dtm.InstallationPath);
+            Assert.Equal(Path.GetDirectoryName(new Uri(typeof(CDTM3730_4).Assembly.CodeBase).LocalPath), dtm.InstallationPath);
             Assert.IsType<CProfibusDtmDataModel>(dtm.DataModel);
         }
     }
