@@ -1,35 +1,29 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
+using System.Runtime.InteropServices;
 using System.Text;
-using System.Reflection;
-using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.BaseResourceManager;
-using IXRIRIO.TurboDataSet;
-using IXRIRIO.PureBaseTools;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CommunicationDatabase;
 
 namespace IXRIRIO.BasicSerialComm
 {
+    /// <summary>
+    /// Declarations of the Windows serial port API (kernel32) used by the serial memory-pen transport.
+    /// </summary>
     public static class CSerialPInvoke
     {
-        [System.Runtime.InteropServices.DllImport("native")]
+        [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Auto)]
         public static extern IntPtr CreateFile(string a_strName, uint a_nAccess, uint a_nShareMode, IntPtr a_security, uint a_nCreation, uint a_nFlags, IntPtr a_template);
-        [System.Runtime.InteropServices.DllImport("native")]
+        [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool PurgeComm(IntPtr a_handle, uint a_nFlags);
-        [System.Runtime.InteropServices.DllImport("native")]
+        [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool GetCommState(IntPtr a_handle, out CSerialPInvoke.DCB a_dcb);
-        [System.Runtime.InteropServices.DllImport("native")]
+        [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool SetCommState(IntPtr a_handle, ref CSerialPInvoke.DCB a_dcb);
-        [System.Runtime.InteropServices.DllImport("native")]
+        [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool CloseHandle(IntPtr a_handle);
-        [System.Runtime.InteropServices.DllImport("native")]
+        [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool GetCommModemStatus(IntPtr a_handle, out uint a_nStatus);
-        [System.Runtime.InteropServices.DllImport("native")]
+        [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool EscapeCommFunction(IntPtr a_handle, uint a_nFunction);
+        [StructLayout(LayoutKind.Sequential)]
         public struct DCB
         {
             public uint DCBlength;
