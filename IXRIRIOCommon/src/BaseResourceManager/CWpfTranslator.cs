@@ -13,6 +13,37 @@ namespace IXRIRIO.BaseResourceManager
 
         public static void translate(CBaseLanguageResourceManager a_rm, object a_object)
         {
+            if (a_object != null)
+            {
+                translatePath(a_rm, a_object, a_object.GetType().Name);
+            }
+            translateTree(a_rm, a_object);
+        }
+
+        /// <summary>
+        /// Keys that name the root by its type and a property path, e.g. "MenuItem.Header" and
+        /// "MenuItem.Items[3].Header" for the items of an items control.
+        /// </summary>
+        private static void translatePath(CBaseLanguageResourceManager a_rm, object a_object, string a_strPath)
+        {
+            foreach (string strProperty in TEXT_PROPERTIES)
+            {
+                string strText = a_rm.getString(a_strPath + "." + strProperty, true);
+                PropertyInfo property = a_object.GetType().GetProperty(strProperty);
+                if (strText != null && isTextProperty(property))
+                {
+                    property.SetValue(a_object, strText, null);
+                }
+            }
+            System.Windows.Controls.ItemsControl itemsControl = a_object as System.Windows.Controls.ItemsControl;
+            for (int i = 0; itemsControl != null && i < itemsControl.Items.Count; i++)
+            {
+                translatePath(a_rm, itemsControl.Items[i], a_strPath + ".Items[" + i + "]");
+            }
+        }
+
+        private static void translateTree(CBaseLanguageResourceManager a_rm, object a_object)
+        {
             DependencyObject element = a_object as DependencyObject;
             if (element == null)
             {
@@ -25,7 +56,7 @@ namespace IXRIRIO.BaseResourceManager
             }
             foreach (object child in LogicalTreeHelper.GetChildren(element))
             {
-                translate(a_rm, child);
+                translateTree(a_rm, child);
             }
         }
 

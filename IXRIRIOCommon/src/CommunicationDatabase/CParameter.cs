@@ -1,18 +1,13 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
-using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.BaseResourceManager;
-using IXRIRIO.TurboDataSet;
-using IXRIRIO.PureBaseTools;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Interfaces;
-using System.IO;
-
 namespace IXRIRIO.CommunicationDatabase
 {
-    public class CParameter<TR, TW> where TR : IReadWriteCommand<TR, TW>, new() where TW : IReadWriteCommand<TR, TW>, new() { }
+    /// <summary>
+    /// One parameter of a communication database: its name, the id by which it is read or written
+    /// (for a memory pen the EEPROM descriptor) and its display text.
+    /// </summary>
+    public class CParameter<TR, TW> where TR : IReadWriteCommand<TR, TW>, new() where TW : IReadWriteCommand<TR, TW>, new()
+    {
+        public string name { get; set; }
+        public string id { get; set; }
+        public string text { get; set; }
+    }
 }
