@@ -20,6 +20,8 @@ namespace IXRIRIO.CommonWPFControls
       Focusable = true;
       // No focus rectangle is drawn around the control.
       FocusVisualStyle = null;
+      // The rename command (F2) starts editing while the text is editable.
+      CommandBindings.Add(new CommandBinding(renameCommand, (s, e) => isInEditMode = true, (s, e) => e.CanExecute = isEditable));
     }
 
     #region dependency properties

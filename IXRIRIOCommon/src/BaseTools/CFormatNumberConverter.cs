@@ -1,25 +1,50 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
-using System.Text;
-using System.Reflection;
-using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.BaseResourceManager;
-using IXRIRIO.TurboDataSet;
-using IXRIRIO.PureBaseTools;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CommunicationDatabase;
-using System.Windows.Forms;
+using System.Windows.Data;
 
 namespace IXRIRIO.BaseTools
 {
-    public class CFormatNumberConverter : System.Windows.Data.IValueConverter
+    /// <summary>
+    /// Shows a number with a fixed count of decimal places in the given culture, and turns typed
+    /// text back into an invariant-culture number string.
+    /// </summary>
+    public class CFormatNumberConverter : IValueConverter
     {
-        public CFormatNumberConverter() { }
+        public CFormatNumberConverter()
+        {
+            decimalPlaces = 0;
+        }
+
+        /// <summary>
+        /// Number of decimal places Convert writes.
+        /// </summary>
         public int decimalPlaces { get; set; }
-        public object Convert(object a_value, Type a_targetType, object a_parameter, CultureInfo a_culture) { throw new System.NotImplementedException(); }
-        public object ConvertBack(object a_value, Type a_targetType, object a_parameter, CultureInfo a_culture) { throw new System.NotImplementedException(); }
+
+        /// <summary>
+        /// Formats a number, e.g. 1.5 with 2 decimal places in German gives "1,50"; null gives "".
+        /// </summary>
+        public object Convert(object a_value, Type a_targetType, object a_parameter, CultureInfo a_culture)
+        {
+            if (a_value == null)
+            {
+                return "";
+            }
+            double fValue = System.Convert.ToDouble(a_value, CultureInfo.InvariantCulture);
+            return fValue.ToString("F" + Math.Max(0, decimalPlaces), a_culture ?? CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>
+        /// Accepts "," or "." as the decimal separator: both become ".", so "1,5" and "1.5" give
+        /// "1.5". Group separators are not accepted, so "1.000,5" gives "1.000.5", which does not
+        /// parse as a number.
+        /// </summary>
+        public object ConvertBack(object a_value, Type a_targetType, object a_parameter, CultureInfo a_culture)
+        {
+            if (a_value == null)
+            {
+                return "";
+            }
+            return a_value.ToString().Trim().Replace(',', '.');
+        }
     }
 }

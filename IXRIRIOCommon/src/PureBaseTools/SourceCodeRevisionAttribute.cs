@@ -1,20 +1,18 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
-using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.BaseResourceManager;
-using IXRIRIO.TurboDataSet;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CommunicationDatabase;
 
 namespace IXRIRIO.PureBaseTools
 {
+    /// <summary>
+    /// Source code revision an assembly was built from; the about dialog appends it to the version.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
     public class SourceCodeRevisionAttribute : Attribute
     {
-        public string sourceCodeRevInfo { get; }
+        public SourceCodeRevisionAttribute(string a_strSourceCodeRevInfo)
+        {
+            sourceCodeRevInfo = a_strSourceCodeRevInfo;
+        }
+
+        public string sourceCodeRevInfo { get; private set; }
     }
 }
