@@ -32,7 +32,6 @@ namespace IXRIRIO.BaseTools
 
             m_ctrlScreenShotCheckBox = new CheckBox();
             m_ctrlScreenShotCheckBox.Text = "Attach a screenshot";
-            m_ctrlScreenShotCheckBox.Checked = true;
             m_ctrlScreenShotCheckBox.Location = new Point(12, 204);
             m_ctrlScreenShotCheckBox.Size = new Size(240, 24);
             m_ctrlScreenShotCheckBox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;

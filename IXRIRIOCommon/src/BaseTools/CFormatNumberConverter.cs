@@ -30,7 +30,7 @@ namespace IXRIRIO.BaseTools
                 return "";
             }
             double fValue = System.Convert.ToDouble(a_value, CultureInfo.InvariantCulture);
-            return fValue.ToString("F" + Math.Max(0, decimalPlaces), a_culture ?? CultureInfo.CurrentCulture);
+            return fValue.ToString("F" + decimalPlaces, a_culture);
         }
 
         /// <summary>
@@ -40,10 +40,6 @@ namespace IXRIRIO.BaseTools
         /// </summary>
         public object ConvertBack(object a_value, Type a_targetType, object a_parameter, CultureInfo a_culture)
         {
-            if (a_value == null)
-            {
-                return "";
-            }
             return a_value.ToString().Trim().Replace(',', '.');
         }
     }
