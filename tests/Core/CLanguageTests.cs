@@ -60,6 +60,29 @@ namespace IXRIRIO.Tests.Core
         }
 
         [Fact]
+        public void rowsOfOtherLengthsAreKeptAndSortIsStable()
+        {
+            CTurboDataTable table = new CTurboDataTable("T");
+            table.addColumn("ID");
+            table.addColumn("eng");
+            table.addRow(new string[] { "b", "1", "extra" });
+            table.addRow(new string[] { "a" });
+            table.addRow();
+            table.setItem("ID", 2, "b");
+            table.setItem("eng", 2, "2");
+            Assert.Equal(new[] { "b", "1", "extra" }, table.getRow(0));
+            Assert.Equal("", table.getItem("eng", 1));
+
+            table.sort("ID");
+            Assert.Equal(new[] { "a", "b", "b" }, new[] { table.getItem(0, 0), table.getItem(0, 1), table.getItem(0, 2) });
+            Assert.Equal("1", table.getItem("eng", 1));
+            table.setRow(new string[] { "c" }, 1);
+            table.deleteRow(0);
+            Assert.Equal(0, table.findRowIndex(0, "c"));
+            Assert.Equal(2, table.getRowCount());
+        }
+
+        [Fact]
         public void readXmlWithCacheWritesAndUsesTmpFile()
         {
             string strFile = writeLanguageFile();

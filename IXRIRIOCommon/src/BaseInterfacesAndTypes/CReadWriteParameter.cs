@@ -1,18 +1,12 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
-using IXRIRIO.BaseResourceManager;
-using IXRIRIO.TurboDataSet;
-using IXRIRIO.PureBaseTools;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CommunicationDatabase;
 
 namespace IXRIRIO.BaseInterfacesAndTypes
 {
+    /// <summary>
+    /// One parameter request and its result: id, data as text, error and the time it was served
+    /// (CPerformanceCounter.getAbsoluteMS; 0 = not yet served).
+    /// </summary>
     public class CReadWriteParameter
     {
         public CReadWriteParameter() { }

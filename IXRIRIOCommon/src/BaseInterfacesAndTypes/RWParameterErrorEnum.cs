@@ -1,18 +1,12 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
-using IXRIRIO.BaseResourceManager;
-using IXRIRIO.TurboDataSet;
-using IXRIRIO.PureBaseTools;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CommunicationDatabase;
 
 namespace IXRIRIO.BaseInterfacesAndTypes
 {
+    /// <summary>
+    /// Result of a parameter request; errors are flags that may be ORed. Every "no error" spelling
+    /// the parts use is 0, and eReadError (text in errorText) is RPE_ERROR_TEXT.
+    /// </summary>
     [Flags] public enum RWParameterErrorEnum
     {
         NoError = 0,

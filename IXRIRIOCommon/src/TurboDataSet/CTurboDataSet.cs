@@ -144,6 +144,7 @@ namespace IXRIRIO.TurboDataSet
         private void readXmlFile(string a_strFile)
         {
             XmlDocument document = new XmlDocument();
+            document.PreserveWhitespace = true;
             document.Load(a_strFile);
             XmlElement root = document.DocumentElement;
             if (root.HasAttribute("name"))
