@@ -16,9 +16,9 @@ namespace IXRIRIO.BaseResourceManager
     /// </summary>
     public class CBaseLanguageResourceManager
     {
-        public const string ID_COLUMN = "ID";
-        public const string ENGLISH = "eng";
-        public const string MISSING_MARKER = "$$";
+        private const string ID_COLUMN = "ID";
+        private const string ENGLISH = "eng";
+        private const string MISSING_MARKER = "$$";
 
         protected CTurboDataTable m_mainTable;
         private string m_strLanguage;
