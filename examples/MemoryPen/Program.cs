@@ -2,13 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.SdcMemoryPen;
+using IXRIRIO.SdcMemoryPenGUI;
 
 namespace IXRIRIO.Examples
 {
     /// <summary>
-    /// Writes id=value pairs into a memory-pen image file through the file transport of
-    /// CSdcMemoryPen, reads them back and prints id, value and error of each.
+    /// Does the host's part with the memory-pen plug-in: sets the communication parameters through
+    /// CSdcMemoryPenGUI, takes its remote client connection (the CSdcMemoryPen driver on its file
+    /// transport), writes id=value pairs into a memory-pen image file, reads them back and prints id,
+    /// value and the plug-in's error text of each.
     /// Usage: MemoryPen.exe penFile [CRCn=block] [FillWithZero=true|false] id=value ...
     /// </summary>
     public static class CProgram
@@ -46,8 +48,9 @@ namespace IXRIRIO.Examples
                 }
             }
 
-            CSdcMemoryPen memoryPen = new CSdcMemoryPen();
-            memoryPen.setCommunicationParameters(communicationParameters);
+            CSdcMemoryPenGUI memoryPenGUI = new CSdcMemoryPenGUI();
+            memoryPenGUI.setCommunicationParameters(communicationParameters);
+            IClientConnection memoryPen = memoryPenGUI.remoteClientConnection;
             memoryPen.connectToDevice();
             try
             {
@@ -59,12 +62,12 @@ namespace IXRIRIO.Examples
                     readParameters.Add(new CReadWriteParameter() { id = ids[i] });
                 }
                 memoryPen.writeGroupAsync("write", writeParameters);
-                Console.WriteLine("write: " + errorString(waitForGroup(memoryPen, "write"), null));
+                Console.WriteLine("write: " + errorString(waitForGroup(memoryPen, "write")));
                 memoryPen.readGroupAsync("read", readParameters);
-                Console.WriteLine("read: " + errorString(waitForGroup(memoryPen, "read"), null));
+                Console.WriteLine("read: " + errorString(waitForGroup(memoryPen, "read")));
                 foreach (CReadWriteParameter parameter in readParameters)
                 {
-                    Console.WriteLine(parameter.id + " = " + parameter.data + " (" + errorString(parameter.errorEnum, parameter.errorText) + ")");
+                    Console.WriteLine(parameter.id + " = " + parameter.data + " (" + (parameter.errorEnum == RWParameterErrorEnum.eNoError ? "no error" : "error " + (int)parameter.errorEnum + ": " + memoryPenGUI.getParameterErrorText(parameter)) + ")");
                 }
                 return 0;
             }
@@ -74,16 +77,12 @@ namespace IXRIRIO.Examples
             }
         }
 
-        private static string errorString(RWParameterErrorEnum a_error, string a_strText)
+        private static string errorString(RWParameterErrorEnum a_error)
         {
-            if (a_error == RWParameterErrorEnum.eNoError)
-            {
-                return "no error";
-            }
-            return "error " + (int)a_error + (a_strText == null ? "" : ": " + a_strText);
+            return a_error == RWParameterErrorEnum.eNoError ? "no error" : "error " + (int)a_error;
         }
 
-        private static RWParameterErrorEnum waitForGroup(CSdcMemoryPen a_memoryPen, string a_strGroup)
+        private static RWParameterErrorEnum waitForGroup(IClientConnection a_memoryPen, string a_strGroup)
         {
             RWParameterErrorEnum error;
             byte nProgress;
