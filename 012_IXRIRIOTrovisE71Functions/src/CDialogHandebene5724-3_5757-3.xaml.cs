@@ -279,7 +279,7 @@ namespace IXRIRIO.TrovisE71Functions
                         strOutputString = a_strInputString.Substring(0, nIndexOfDot + (a_nLengthBehindComma + 1));
                     }
 
-                    while (strOutputString.Length < (nIndexOfDot + a_nLengthBehindComma))
+                    while (strOutputString.Length < (nIndexOfDot + a_nLengthBehindComma + 1))
                     {
                         strOutputString += "0";
                     }

@@ -258,7 +258,7 @@ namespace IXRIRIO.TrovisE71Functions
                     {
                         strBackwards = a_strInputString.Substring(0, nPunktIndex + a_nLengthBehindComma + LENGTH_BEHIND_COMMA_FOR_PERCENT_VALUES);
                     }
-                    while (strBackwards.Length < nPunktIndex + a_nLengthBehindComma)
+                    while (strBackwards.Length < nPunktIndex + a_nLengthBehindComma + 1)
                     {
                         strBackwards += "0";
                     }

@@ -410,10 +410,9 @@ namespace IXRIRIO.TrovisE71Functions
 				}
 				else
 				{
-					// This loop only runs when the string is shorter than the dot index plus digit
-					// count, which the first branch already excludes for dots past index 0, so a
-					// short value like "12." is returned as is.
-					while (strOutputString.Length < nIndex + a_nLengthBehindComma)
+					// Pads with zeros up to the wanted digit count, e.g. "12.3" with 2 gives
+					// "12.30" and "12." with 1 gives "12.0".
+					while (strOutputString.Length < nIndex + a_nLengthBehindComma + 1)
 					{
 					    strOutputString += "0";
 					}

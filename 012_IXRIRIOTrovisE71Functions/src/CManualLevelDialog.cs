@@ -750,7 +750,7 @@ namespace IXRIRIO.TrovisE71Functions {
                     strReturnValue = a_strInputString.Substring(0, nIndexOfComma + a_nLengthBehindComma + 1);
                 } // end of if statement
 
-                while (strReturnValue.Length < nIndexOfComma + a_nLengthBehindComma) {
+                while (strReturnValue.Length < nIndexOfComma + a_nLengthBehindComma + 1) {
                     strReturnValue += "0";
                 } // end of while loop
             } else {

@@ -1,22 +1,20 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
-using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.BaseResourceManager;
-using IXRIRIO.TurboDataSet;
-using IXRIRIO.PureBaseTools;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CommunicationDatabase;
 using System.Windows.Controls;
 
 namespace IXRIRIO.Common.TypeExtensions
 {
+    /// <summary>
+    /// Extensions for WPF GridView columns.
+    /// </summary>
     public static class GridViewColumnExtensions
     {
-        public static void AutoSizeWidth(this GridViewColumn a_column) { throw new System.NotImplementedException(); }
+        /// <summary>
+        /// Makes the column fit its current content: the width is pinned to the actual width and
+        /// then set to NaN, which makes WPF measure the column again (auto width).
+        /// </summary>
+        public static void AutoSizeWidth(this GridViewColumn a_column)
+        {
+            a_column.Width = a_column.ActualWidth;
+            a_column.Width = double.NaN;
+        }
     }
 }

@@ -1,19 +1,8 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
-using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.BaseResourceManager;
-using IXRIRIO.TurboDataSet;
-using IXRIRIO.PureBaseTools;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CommunicationDatabase;
-
 namespace IXRIRIO.CommonControls
 {
+    /// <summary>
+    /// One tick of a scale: the height and thickness of its line and the text shown beside it.
+    /// </summary>
     public class CScaleItem
     {
         public double lineHeight { get; set; }
