@@ -156,5 +156,60 @@ namespace IXRIRIO.Tests.DeviceFunctions
             TrovisE71Functions.DistrictHeating.CConversion.Conversion5610(data, m_host);
             Assert.Equal("1120", data[3].Value);
         }
+        [Fact]
+        public void conversion5724_8KeepsSpecialBaudRateInBothDirections()
+        {
+            // 200 -> 210: a setting other than 9600/0 moves to items 7/8 with mode 2
+            IList<ITreeItem> data = CHost.items(200, 210, 1, 1, 19200, 1, 0, 0, 0);
+            Assert.True(TrovisE71Functions.CConversion.Conversion5724_8(data, m_host));
+            Assert.Equal(new[] { "2", "19200", "1" }, CHost.values(data).Skip(6).ToArray());
+
+            // 210 -> 200 back, warning for mode 1 only
+            data = CHost.items(210, 200, 0, 0, 0, 0, 2, 4800, 2);
+            TrovisE71Functions.CConversion.Conversion5724_8(data, m_host);
+            Assert.Equal(new[] { "1", "1", "4800", "2" }, CHost.values(data).Skip(2).Take(4).ToArray());
+            Assert.Empty(m_host.shownMessages);
+        }
+
+        [Fact]
+        public void conversion5724_8RulesWarningsAndWriteModes()
+        {
+            IList<ITreeItem> data = CHost.items(200, 210, 1, 1, 9600, 0, 0, 5, 5);
+            TrovisE71Functions.CConversion.Conversion5724_8(data, m_host);
+            Assert.Equal("1", data[6].Value);
+
+            TrovisE71Functions.CConversion.Conversion5724_8(CHost.items(110, 200), m_host);
+            Assert.Single(m_host.shownMessages);
+            Assert.DoesNotContain("$$", m_host.shownMessages[0]);
+
+            // writing to the device or EEPROM skips 210 -> 200 entirely
+            m_host.action = TTV4Action.EEPROM;
+            data = CHost.items(210, 200, 0, 0, 0, 0, 1, 4800, 2);
+            TrovisE71Functions.CConversion.Conversion5724_8(data, m_host);
+            Assert.Equal("0", data[2].Value);
+            Assert.Single(m_host.shownMessages);
+        }
+
+        [Fact]
+        public void conversion5724_3_5757_3EncodesAndDecodesTheOutputCode()
+        {
+            IList<ITreeItem> data = CHost.items(200, 210, 0, 0, 0, 1, 1, 0);
+            TrovisE71Functions.CConversion.Conversion5724_3_5757_3(data, m_host);
+            Assert.Equal("5", data[7].Value);
+
+            data = CHost.items(210, 200, 0, 0, 7, 7, 0, 5);
+            TrovisE71Functions.CConversion.Conversion5724_3_5757_3(data, m_host);
+            Assert.Equal(new[] { "0", "1", "1" }, CHost.values(data).Skip(4).Take(3).ToArray());
+
+            data = CHost.items(100, 200, 3, 4, 0, 0, 0, 0);
+            TrovisE71Functions.CConversion.Conversion5724_3_5757_3(data, m_host);
+            Assert.Equal(new[] { "3", "4", "1" }, CHost.values(data).Skip(4).Take(3).ToArray());
+            Assert.Empty(m_host.shownMessages);
+
+            data = CHost.items(210, 200, 0, 0, 0, 0, 1, 1);
+            TrovisE71Functions.CConversion.Conversion5724_3_5757_3(data, m_host);
+            Assert.Equal("0", data[6].Value);
+            Assert.Single(m_host.shownMessages);
+        }
     }
 }
