@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -40,15 +41,17 @@ namespace IXRIRIO.TrovisE71Functions
         }
 
         /// <summary>
-        /// The program as 24 hex characters. While the states are undefined (init got no valid
-        /// program and nothing was clicked) the text given to init is returned unchanged.
+        /// The program as 24 upper-case hex characters. While all states are undefined (init got
+        /// no valid program) or equal the initial ones, the text given to init is returned unchanged.
         /// </summary>
         public string hexEncodedString
         {
             get
             {
                 IList<bool> states = getDefinedStates();
-                return (states == null) ? m_strHexEncodedString : convertBoolListToHexString(states);
+                string strHex = (states == null) ? m_strHexEncodedString : convertBoolListToHexString(states);
+                // an unchanged program keeps the spelling it was given (e.g. lower-case hex)
+                return String.Equals(strHex, m_strHexEncodedString, StringComparison.OrdinalIgnoreCase) ? m_strHexEncodedString : strHex;
             }
             set
             {
@@ -168,20 +171,17 @@ namespace IXRIRIO.TrovisE71Functions
         }
 
         /// <summary>
-        /// The bit field states, or null while any of them is undefined.
+        /// The bit field states, or null while all of them are undefined (init got no valid
+        /// program); once the user has set some, the undefined rest counts as off.
         /// </summary>
         private IList<bool> getDefinedStates()
         {
-            List<bool> states = new List<bool>(CTimeProgramCodec.QUARTER_HOURS_PER_DAY);
-            foreach (bool? bState in m_ctrlBitFieldControl.bitFieldItemStates)
+            IList<bool?> bitFieldStates = m_ctrlBitFieldControl.bitFieldItemStates;
+            if (bitFieldStates.All(bState => !bState.HasValue))
             {
-                if (!bState.HasValue)
-                {
-                    return null;
-                }
-                states.Add(bState.Value);
+                return null;
             }
-            return states;
+            return bitFieldStates.Select(bState => bState == true).ToList();
         }
 
         private void m_ctrlBitFieldControl_BitFieldItemStateChanged(object a_sender, EventArgs a_eventArgs)
