@@ -874,7 +874,7 @@ namespace IXRIRIO.TrovisE71Functions
 					l_objMarkedItems.Add(l_nFirstTimeJump, l_nSecondTimeJump );	
 				}
 			}
-			String l_strResult = CTimeProgramControl.convertBoolListToHexString( CTimeProgramControl.convertOnOffSwitchPointsToBoolList( l_objMarkedItems ) );
+			String l_strResult = CTimeProgramCodec.convertBoolListToHexString( CTimeProgramCodec.convertOnOffSwitchPointsToBoolList( l_objMarkedItems ) );
 			a_data[0].Value = l_strResult;
 			
 			return true;
@@ -896,8 +896,8 @@ namespace IXRIRIO.TrovisE71Functions
 														ITreeItem a_onSwitchPoint2, ITreeItem a_offSwitchPoint2,
 														ITreeItem a_onSwitchPoint3, ITreeItem a_offSwitchPoint3)
 		{
-			SortedList<int, int> l_objMarkedItems = CTimeProgramControl.convertBoolListToOnOffSwitchPoints( 
-				CTimeProgramControl.convertHexStringToBoolList( a_caller.Value  ) );
+			SortedList<int, int> l_objMarkedItems = CTimeProgramCodec.convertBoolListToOnOffSwitchPoints( 
+				CTimeProgramCodec.convertHexStringToBoolList( a_caller.Value  ) );
 			int l_nCounter = 0;
 			//Standardwerte:
 			a_onSwitchPoint1.intValue = 0;

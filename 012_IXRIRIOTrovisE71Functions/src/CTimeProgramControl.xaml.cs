@@ -49,7 +49,7 @@ namespace IXRIRIO.TrovisE71Functions
             get
             {
                 IList<bool> states = getDefinedStates();
-                string strHex = (states == null) ? m_strHexEncodedString : convertBoolListToHexString(states);
+                string strHex = (states == null) ? m_strHexEncodedString : CTimeProgramCodec.convertBoolListToHexString(states);
                 // an unchanged program keeps the spelling it was given (e.g. lower-case hex)
                 return String.Equals(strHex, m_strHexEncodedString, StringComparison.OrdinalIgnoreCase) ? m_strHexEncodedString : strHex;
             }
@@ -74,7 +74,7 @@ namespace IXRIRIO.TrovisE71Functions
                 m_ctrlBitFieldControl.bitFieldItems.Add(new CBitFieldItem()
                 {
                     isSet = false,
-                    toolTipText = createTimeString(i) + " - " + createTimeString(i + 1)
+                    toolTipText = CTimeProgramCodec.createTimeString(i) + " - " + CTimeProgramCodec.createTimeString(i + 1)
                 });
             }
             // a tick per quarter hour, a long one with its label every two hours
@@ -99,7 +99,7 @@ namespace IXRIRIO.TrovisE71Functions
         public void init(string a_strHex)
         {
             m_strHexEncodedString = a_strHex;
-            IList<bool> states = convertHexStringToBoolList(a_strHex);
+            IList<bool> states = CTimeProgramCodec.convertHexStringToBoolList(a_strHex);
             List<bool?> bitFieldStates = new List<bool?>(CTimeProgramCodec.QUARTER_HOURS_PER_DAY);
             for (int i = 0; i < CTimeProgramCodec.QUARTER_HOURS_PER_DAY; ++i)
             {
@@ -123,7 +123,7 @@ namespace IXRIRIO.TrovisE71Functions
                 return;
             }
 
-            IList<string> periods = convertBoolListToDisplayStringList(states);
+            IList<string> periods = CTimeProgramCodec.convertBoolListToDisplayStringList(states);
             isTimePeriodFailure = periods.Count > MAX_MARKED_TIME_PERIOD_COUNT;
             if (isTimePeriodFailure)
             {
@@ -138,36 +138,6 @@ namespace IXRIRIO.TrovisE71Functions
                 m_ctrlTimePeriodsTextBlock.Text = String.Join("; ", periods);
             }
             m_ctrlTimePeriodsTextBlock.Foreground = isTimePeriodFailure ? Brushes.Red : SystemColors.ControlTextBrush;
-        }
-
-        public static IList<bool> convertHexStringToBoolList(string a_strHex)
-        {
-            return CTimeProgramCodec.convertHexStringToBoolList(a_strHex);
-        }
-
-        public static string convertBoolListToHexString(IList<bool> a_list)
-        {
-            return CTimeProgramCodec.convertBoolListToHexString(a_list);
-        }
-
-        public static SortedList<int, int> convertBoolListToOnOffSwitchPoints(IList<bool> a_list)
-        {
-            return CTimeProgramCodec.convertBoolListToOnOffSwitchPoints(a_list);
-        }
-
-        public static IList<bool> convertOnOffSwitchPointsToBoolList(SortedList<int, int> a_switchPoints)
-        {
-            return CTimeProgramCodec.convertOnOffSwitchPointsToBoolList(a_switchPoints);
-        }
-
-        public static IList<string> convertBoolListToDisplayStringList(IList<bool> a_list)
-        {
-            return CTimeProgramCodec.convertBoolListToDisplayStringList(a_list);
-        }
-
-        public static string createTimeString(int a_nQuarter)
-        {
-            return CTimeProgramCodec.createTimeString(a_nQuarter);
         }
 
         /// <summary>

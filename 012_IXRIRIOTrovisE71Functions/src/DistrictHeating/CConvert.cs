@@ -96,8 +96,8 @@ namespace IXRIRIO.TrovisE71Functions.DistrictHeating
                 return "---";
             }
             
-            var returnValue = CTimeProgramControl.convertHexStringToBoolList(hexBitArray);
-            var boolList = CTimeProgramControl.convertBoolListToDisplayStringList(returnValue);
+            var returnValue = CTimeProgramCodec.convertHexStringToBoolList(hexBitArray);
+            var boolList = CTimeProgramCodec.convertBoolListToDisplayStringList(returnValue);
             if (boolList == null || boolList.Count == 0)
                 return string.Empty;
 
@@ -181,8 +181,8 @@ namespace IXRIRIO.TrovisE71Functions.DistrictHeating
             // the on and off times, and int.Parse throws if they are not numeric.
             string[] sonderbetriebszeit = a_data[0].Value.Split('.');
             // Die abgespeicherte Sonderbetriebszeit auslesen
-            string strUhrzeit = CTimeProgramControl.createTimeString(int.Parse(sonderbetriebszeit[2]));  // std:min
-            string _strUhrzeitAus = CTimeProgramControl.createTimeString(int.Parse(sonderbetriebszeit[5]));// std:min
+            string strUhrzeit = CTimeProgramCodec.createTimeString(int.Parse(sonderbetriebszeit[2]));  // std:min
+            string _strUhrzeitAus = CTimeProgramCodec.createTimeString(int.Parse(sonderbetriebszeit[5]));// std:min
 
             // Mode auslesen (1=Wochenende; 2=Vorabend...)
             string strModus = string.Empty;
