@@ -87,10 +87,10 @@ namespace IXRIRIO.FLoad2SeggerLib.DeviceFunctions
                 {
                     readWriteParameter = new CReadWriteParameter();
                     readWriteParameter.id = "$$BOOTLOADER_08_START_READ_FIRMWARE_DATA";
-                    // The address goes as four bytes in host byte order, followed by the length in
-                    // hex. A length below 16 yields one hex digit.
+                    // The address goes as four bytes in host byte order, followed by the length as
+                    // one hex byte.
                     readWriteParameter.data = CHexEncoding.getString(BitConverter.GetBytes(nCurrentAddress)) + 
-                                              nCurrentBytesToRead.ToString("X");
+                                              nCurrentBytesToRead.ToString("X2");
                     writeParams(new List<CReadWriteParameter>() { readWriteParameter });
 
                     if (readWriteParameter.errorEnum == RWParameterErrorEnum.SUCCESS)
