@@ -284,7 +284,8 @@ namespace IXRIRIO.Tests.FLoad2Segger
             using (CSeggerDeviceManager manager = connect("COM29", out device))
             {
                 manager.setFirmwareFiles(firmwareFile("COM29"));
-                device.commandsUntilPowerLoss = 10;
+                // Power fails after the compatibility check, clear, blank check and two written chunks.
+                device.commandsUntilPowerLoss = 5;
                 Assert.False(update(manager));
                 Assert.Equal(EDeviceFunctionErrorEnum.CommunicationError, manager.getDeviceFunctionStatus().errorEnum);
                 waitFor(() => !manager.isBootloaderConnected, "the device lost");
