@@ -160,6 +160,13 @@ namespace IXRIRIO.Tests.FLoad2Segger
                 Assert.Equal("1.05.3", manager.getDeviceMemoryCopy().firmwareVersion);
                 Assert.NotEqual(0u, manager.getDeviceMemoryCopy().crc);
             }
+
+            // After a restart the device reports the version it holds.
+            device.powerOn();
+            using (CSeggerDeviceManager manager = connect("COM22", out device))
+            {
+                Assert.Equal("1.05.3", manager.getDeviceMemoryCopy().firmwareVersion);
+            }
         }
 
         [Fact]
