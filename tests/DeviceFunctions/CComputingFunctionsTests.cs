@@ -52,6 +52,17 @@ namespace IXRIRIO.Tests.DeviceFunctions
         }
 
         [Fact]
+        public void timeProgramIsCopiedBetweenSwitchPointsAndWeekdayAndShownAsPeriods()
+        {
+            IList<ITreeItem> data = CHost.items("", 0, 1, 4, 8, 0, 0, 0, 0);
+            Assert.True(CEdit.CopyOnOffSwitchPointsToWeekday(data, m_host));
+            Assert.Equal("0F0000000000000000000000", data[0].Value);
+
+            Assert.Equal("01:00 - 02:00", TrovisE71Functions.DistrictHeating.CConvert.convertBitArrayToProcessed(CHost.items(data[0].Value), m_host));
+            Assert.Equal("24.12. 08:00 - 26.12. 20:00 (B)", TrovisE71Functions.DistrictHeating.CConvert.convertSpecialUseTimeStringToProcessed(CHost.items("12.24.32.12.26.80.1", "A", "B", "C"), m_host));
+        }
+
+        [Fact]
         public void specialUseTimeIsSplitIntoItsSevenFieldsAndJoinedAgain()
         {
             IList<ITreeItem> data = CHost.items("3.15.28.4.1.40.1", "", "", "", "", "", "", "");
