@@ -1,23 +1,24 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
-using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.BaseResourceManager;
-using IXRIRIO.TurboDataSet;
-using IXRIRIO.PureBaseTools;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CommunicationDatabase;
 
 namespace IXRIRIO.LittleTools
 {
+    //! An event that is queued and raised later by CAsyncEventsProcessingQueue
     public abstract class CBaseEvent
     {
-        protected CBaseEvent() { }
+        protected CBaseEvent()
+        {
+        }
+
+        //! Gets the identifier of the event
         public abstract string id { get; }
+
+        //! Raises the event
         protected abstract void raise();
+
+        //! Lets the events queue raise the event
+        internal void raiseQueued()
+        {
+            raise();
+        }
     }
 }

@@ -1,23 +1,32 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
-using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.BaseResourceManager;
-using IXRIRIO.TurboDataSet;
-using IXRIRIO.PureBaseTools;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CommunicationDatabase;
 
 namespace IXRIRIO.LittleTools
 {
+    //! Queued event that calls an EventHandler; the handler is the one subscribed when the event was created
     public class CEventHandlerEvent : CBaseEvent
     {
-        public CEventHandlerEvent(object a_sender, EventHandler a_handler, string a_strId) { }
-        public override string id { get; }
-        protected override void raise() { throw new System.NotImplementedException(); }
+        private object m_sender;
+        private EventHandler m_handler;
+        private string m_strId;
+
+        public CEventHandlerEvent(object a_sender, EventHandler a_handler, string a_strId)
+        {
+            m_sender = a_sender;
+            m_handler = a_handler;
+            m_strId = a_strId;
+        }
+
+        public override string id
+        {
+            get { return m_strId; }
+        }
+
+        protected override void raise()
+        {
+            if (m_handler != null)
+            {
+                m_handler(m_sender, EventArgs.Empty);
+            }
+        }
     }
 }

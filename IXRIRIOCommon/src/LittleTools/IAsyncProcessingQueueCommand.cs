@@ -1,22 +1,13 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
-using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.BaseResourceManager;
-using IXRIRIO.TurboDataSet;
-using IXRIRIO.PureBaseTools;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CommunicationDatabase;
 
 namespace IXRIRIO.LittleTools
 {
+    //! A command processed by CAsyncCommandsProcessingQueue
     public interface IAsyncProcessingQueueCommand
     {
+        //! Milliseconds the queue waits before it processes the command
         int asyncDelay { get; set; }
+        //! True: processed on the queue's thread; false: processed on the thread that queues it
         bool isAsync { get; set; }
         bool isCancelled { get; set; }
         void process();
