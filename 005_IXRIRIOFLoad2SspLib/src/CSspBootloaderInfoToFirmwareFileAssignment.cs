@@ -137,6 +137,49 @@ namespace IXRIRIO.FLoad2SspLib
 
         //.....................................................................
         /// <summary>
+        /// Assigns each firmware file to the first bootloader whose address range holds the whole
+        /// file; files that fit no bootloader are kept as unassigned.
+        /// </summary>
+        public static CSspBootloaderInfoToFirmwareFileAssignment create(CSspBootloaderInfo[] a_bootloaderInfos, CBaseHexFile[] a_firmwareFiles)
+        //.....................................................................
+        {
+            Dictionary<CSspBootloaderInfo, List<CBaseHexFile>> filesLists = new Dictionary<CSspBootloaderInfo, List<CBaseHexFile>>();
+            Dictionary<CBaseHexFile, CSspBootloaderInfo> firmwareFilesToBootloaderInfo = new Dictionary<CBaseHexFile, CSspBootloaderInfo>();
+            List<CBaseHexFile> unassignedFiles = new List<CBaseHexFile>();
+
+            foreach (CBaseHexFile firmwareFile in a_firmwareFiles)
+            {
+                CSspBootloaderInfo bootloaderInfo = null;
+                foreach (CSspBootloaderInfo info in a_bootloaderInfos)
+                {
+                    if (info.startAddress <= firmwareFile.range.startAddress && firmwareFile.range.endAddress <= info.endAddress)
+                    {
+                        bootloaderInfo = info;
+                        break;
+                    }
+                }
+
+                if (bootloaderInfo == null)
+                {
+                    unassignedFiles.Add(firmwareFile);
+                    continue;
+                }
+
+                if (!filesLists.ContainsKey(bootloaderInfo))
+                    filesLists.Add(bootloaderInfo, new List<CBaseHexFile>());
+                filesLists[bootloaderInfo].Add(firmwareFile);
+                firmwareFilesToBootloaderInfo.Add(firmwareFile, bootloaderInfo);
+            }
+
+            Dictionary<CSspBootloaderInfo, CBaseHexFile[]> bootloaderInfoToFirmwareFiles = new Dictionary<CSspBootloaderInfo, CBaseHexFile[]>();
+            foreach (KeyValuePair<CSspBootloaderInfo, List<CBaseHexFile>> pair in filesLists)
+                bootloaderInfoToFirmwareFiles.Add(pair.Key, pair.Value.ToArray());
+
+            return new CSspBootloaderInfoToFirmwareFileAssignment(bootloaderInfoToFirmwareFiles, firmwareFilesToBootloaderInfo, unassignedFiles.ToArray());
+        }
+
+        //.....................................................................
+        /// <summary>
         /// Indicates whether the given firmware file has a bootloader assigned.
         /// </summary>
         /// <param name="a_firmwareFile">The firmware file to be verified.</param>

@@ -1,5 +1,7 @@
 using IXRIRIO.Common.Diagnostics;
 using IXRIRIO.FLoad2BaseLib;
+using IXRIRIO.FLoad2BaseLib.HexDataComponents;
+using IXRIRIO.FLoad2BaseLib.HexDataComponents.MetaData;
 using System.Collections.Generic;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.LittleTools;
@@ -8,8 +10,8 @@ using IXRIRIO.FLoad2SspLib.Properties;
 namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 {
 	/// <summary>
-	/// Keeps the firmware storage and an empty sub-command list; no update steps are added here
-	/// beyond what the base command does.
+	/// Updates from a firmware storage; files of a multi processor storage name their firmware
+	/// description index themselves (FW_DESC_INDEX).
 	/// </summary>
 	public class CSsp52FirmwareUpdateCommand : CSspFirmwareUpdateCommand
 	{
@@ -31,6 +33,23 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 			{
 				return "CSsp52FirmwareUpdateCommand";
 			}
+		}
+
+		protected override CBaseHexFile[] firmwareFiles
+		{
+			get
+			{
+				return m_firmwareFileStorage.firmwareFiles;
+			}
+		}
+
+		protected override int getFirmwareIndex( CBaseHexFile a_firmwareFile, int a_nDefaultFirmwareIndex )
+		{
+			if( m_firmwareFileStorage.isMultiProcessorSupporting )
+			{
+				return ( (CFirmwareDescriptionIndexMetaDataItem)a_firmwareFile.metaDataDic[ CFirmwareDescriptionIndexMetaDataItem.ITEM_KEY ] ).value;
+			}
+			return a_nDefaultFirmwareIndex;
 		}
 	}
 }

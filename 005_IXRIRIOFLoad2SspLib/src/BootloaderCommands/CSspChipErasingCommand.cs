@@ -36,8 +36,14 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
         {
           CSspEntireFirmwareDescriptionsReadingCommand entireFirmwareDescriptionsReadingCommand = new CSspEntireFirmwareDescriptionsReadingCommand( bootloaderCommandActions );
           // The reading command is not registered as a sub-command, so its progress and errors are
-          // not reported by this command.
+          // not reported by this command; the read descriptions replace those of the main bootloader.
           entireFirmwareDescriptionsReadingCommand.process();
+          Dictionary<string, object> bootloaderData = bootloaderCommandActions.getBootloaderData( CSspBootloaderIdentificationCommand.SSP_BOOTLOADER_INFO_TAG );
+          if( bootloaderData != null && bootloaderData.ContainsKey( CSspBootloaderIdentificationCommand.SSP_BOOTLOADER_INFO_TAG ) )
+          {
+            ( (CSspBootloaderInfo[])bootloaderData[ CSspBootloaderIdentificationCommand.SSP_BOOTLOADER_INFO_TAG ] )[ 0 ].firmwareDescriptionsRepository = entireFirmwareDescriptionsReadingCommand.firmwareDescriptionsRepository;
+            bootloaderCommandActions.onBootloaderDataChanged();
+          }
           return;
         }
         

@@ -1,1 +1,0 @@
-namespace IXRIRIO.FLoad2SspLib.Properties { internal static class CNamespaceMarker { } }
