@@ -186,6 +186,7 @@ namespace IXRIRIO.Tests.FLoad2Ssp
         {
             CSimulatedSspDevice.create("SSP-REG", false);
             string strFile = CSspTestHelper.writeHexFile("reg.hex", 0x4000, CSspTestHelper.createData(64, 7), "PROT_TYPE=SSP_5_2");
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\ssp005tests\manager", false);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\ssp005tests\manager"))
             {
                 using (CSspBootloaderManager manager = connect("SSP-REG"))
