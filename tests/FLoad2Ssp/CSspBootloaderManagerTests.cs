@@ -25,14 +25,24 @@ namespace IXRIRIO.Tests.FLoad2Ssp
         //! Puts a valid firmware into the main target as a finished update leaves it
         private static void flashFirmware(CSimulatedSspDevice a_device, uint a_nAddress, byte[] a_data)
         {
-            CSimulatedSspTarget target = a_device.targets[0];
+            flashFirmware(a_device.targets[0], 0, 1, a_nAddress, a_data);
+        }
+
+        private static void flashFirmware(CSimulatedSspTarget a_target, int a_nSlot, byte a_nAreasCount, uint a_nAddress, byte[] a_data)
+        {
+            CSimulatedSspTarget target = a_target;
             target.programFlash(a_nAddress, a_data);
-            CSimulatedFirmwareDescription description = target.descriptions[0];
-            description.areasCount = 1;
+            CSimulatedFirmwareDescription description = target.descriptions[a_nSlot];
+            description.areasCount = a_nAreasCount;
             description.startAddress = a_nAddress;
             description.length = (uint)a_data.Length;
             description.state = 1;
             description.crc = BitConverter.GetBytes(target.calculateCrc(a_nAddress, (uint)a_data.Length));
+        }
+
+        private static CSspBootloaderInfo[] getBootloaderInfos(CSspBootloaderManager a_manager)
+        {
+            return (CSspBootloaderInfo[])a_manager.getBootloaderData(new[] { CSspBootloaderIdentificationCommand.SSP_BOOTLOADER_INFO_TAG })[CSspBootloaderIdentificationCommand.SSP_BOOTLOADER_INFO_TAG];
         }
 
         private static string waitForError(CSspBootloaderManager a_manager)
@@ -50,13 +60,17 @@ namespace IXRIRIO.Tests.FLoad2Ssp
         [Fact]
         public void identifiesMainAndSecondBootloader()
         {
-            CSimulatedSspDevice.create("SSP-ID", true);
+            CSimulatedSspDevice device = CSimulatedSspDevice.create("SSP-ID", true);
+            flashFirmware(device.targets[1], 0, 2, 0x100000, CSspTestHelper.createData(100, 20));
+            flashFirmware(device.targets[1], 1, 2, 0x101000, CSspTestHelper.createData(100, 21));
             using (CSspBootloaderManager manager = connect("SSP-ID"))
             {
-                CSspBootloaderInfo[] infos = (CSspBootloaderInfo[])manager.getBootloaderData(new[] { CSspBootloaderIdentificationCommand.SSP_BOOTLOADER_INFO_TAG })[CSspBootloaderIdentificationCommand.SSP_BOOTLOADER_INFO_TAG];
+                CSspBootloaderInfo[] infos = getBootloaderInfos(manager);
                 Assert.Equal(new[] { "SSP-MAIN", "SSP-AUX" }, Array.ConvertAll(infos, i => i.bootloaderId));
                 Assert.Equal(0x100000u, infos[1].startAddress);
                 Assert.Equal("5.20", infos[0].bootloaderVersionString);
+                Assert.Equal(0, infos[0].firmwareDescriptionsRepository.count);
+                Assert.Equal(new uint[] { 0x100000, 0x101000 }, Array.ConvertAll(new List<CSspFirmwareDescription>(infos[1].firmwareDescriptionsRepository).ToArray(), d => d.startAddress));
             }
         }
 
@@ -99,6 +113,29 @@ namespace IXRIRIO.Tests.FLoad2Ssp
             Assert.Equal(1000u, description.length);
             Assert.Equal(105, description.version);
             Assert.Equal(target.calculateCrc(0x4010, 1000), description.crcValue);
+        }
+
+        [Fact]
+        public void filesAreWrittenToTheBootloaderWhoseRangeHoldsThem()
+        {
+            CSimulatedSspDevice device = CSimulatedSspDevice.create("SSP-UPD2", true);
+            byte[] mainData = CSspTestHelper.createData(300, 22);
+            byte[] auxData = CSspTestHelper.createData(200, 23);
+            string strMainFile = CSspTestHelper.writeHexFile("upd2-main.hex", 0x4000, mainData, "PROT_TYPE=SSP_5_1");
+            string strAuxFile = CSspTestHelper.writeHexFile("upd2-aux.hex", 0x100100, auxData, "PROT_TYPE=SSP_5_1");
+            using (CSspBootloaderManager manager = connect("SSP-UPD2"))
+            {
+                manager.setFirmwareFiles(CFirmwareFileStorage.loadFromFirmwareFiles(new[] { strAuxFile, strMainFile }));
+                manager.startFirmwareUpdate();
+                Assert.Null(waitForError(manager));
+                Assert.True(manager.wasLastFirmwareUpdateSuccessful);
+                Assert.Equal(0x4000u, getBootloaderInfos(manager)[0].firmwareDescriptionsRepository[0].startAddress);
+            }
+            Assert.Equal(mainData, device.targets[0].readFlash(0x4000, 300));
+            Assert.Equal(auxData, device.targets[1].readFlash(0x100100, 200));
+            Assert.Equal(1, device.targets[0].descriptions[0].state);
+            Assert.Equal(0x100100u, device.targets[1].descriptions[0].startAddress);
+            Assert.Equal(1, device.targets[1].descriptions[0].state);
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 					firmwareDescriptionsRepository.add( firstFirmwareDescription );
 
 					// iterate remaining firmware descriptions
-					for( Int32 i = m_nStartingIndex; i < firstFirmwareDescription.areasCount; i++ )
+					for( Int32 i = m_nStartingIndex; i < m_nStartingIndex - 1 + firstFirmwareDescription.areasCount; i++ )
 					{
 						dauFirmwareDescription =
 							new CSspFirmwareDescriptionReadingCommand( bootloaderCommandActions, i + 1 );
