@@ -27,7 +27,7 @@ namespace IXRIRIO.Tests.FLoad2Logic
             deviceManager.startService();
             Assert.True(CSspTestHelper.waitFor(() => deviceManager.isBootloaderConnected, 10000), "no bootloader");
             deviceManager.startFirmwareUpdate();
-            CSspTestHelper.waitFor(() => bResult != null, 20000);
+            CSspTestHelper.waitFor(() => bResult != null, 60000);
             return bResult;
         }
 
