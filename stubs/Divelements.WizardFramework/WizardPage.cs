@@ -1,16 +1,21 @@
+// Stand-in for the interior page of the Divelements WizardFramework (third-party, no registry serves it):
+// a page whose title (Text) and Description the Wizard draws in the banner above it.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
-using System.Drawing;
 
 namespace Divelements.WizardFramework
 {
     public class WizardPage : WizardPageBase
     {
-        public WizardPage() { }
-        public string Description { get; set; }
+        private string m_strDescription = "";
+
+        public WizardPage()
+        {
+        }
+
+        public string Description
+        {
+            get { return m_strDescription; }
+            set { m_strDescription = value; updateWizard(); }
+        }
     }
 }

@@ -1,14 +1,9 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
-
+// Stand-in for System.GACManagedAccess (Windows GAC API): install flags, values of the Windows API.
 namespace System.GACManagedAccess
 {
     public enum AssemblyCommitFlags
     {
         Default = 1,
+        Force = 2,
     }
 }

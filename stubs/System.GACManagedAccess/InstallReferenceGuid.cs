@@ -1,14 +1,10 @@
+// Stand-in for System.GACManagedAccess (Windows GAC API): the reference scheme the code uses.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
-using System.Reflection;
 
 namespace System.GACManagedAccess
 {
     public static class InstallReferenceGuid
     {
-        public static readonly Guid OpaqueGuid;
+        public static readonly Guid OpaqueGuid = new Guid("2ec93463-b0c3-45e1-8364-327e96aea856");
     }
 }
