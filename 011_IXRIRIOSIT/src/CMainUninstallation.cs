@@ -24,6 +24,7 @@ namespace IXRIRIO.SIT
         private CLanguageResourceManager m_rm;
         private List<CUninstallModule> m_modules = new List<CUninstallModule>();
         private List<string> m_astrApplications = new List<string>();
+        private Dictionary<CUninstallModule, string> m_treePositions = new Dictionary<CUninstallModule, string>();
         private TreeNode m_rootNode;
         private Control m_invokeControl;
         private int m_nModulesLeft;
@@ -60,7 +61,7 @@ namespace IXRIRIO.SIT
                     sortedModules[nId] = new List<CUninstallModule>();
                 }
                 sortedModules[nId].Add(module);
-                readApplications(strModule);
+                m_treePositions[module] = readModuleDataSet(strModule);
             }
 
             m_rootNode = new TreeNode(m_strDisplayName);
@@ -78,33 +79,41 @@ namespace IXRIRIO.SIT
                     // hidden modules keep a node for their state, outside the tree
                     if (!module.hidden)
                     {
-                        string strTreePos = CSITRegistry.getModuleValue(a_strProjectName, module.name, "TREE_POS") as string;
-                        getGroupNode(strTreePos).Nodes.Add(node);
+                        getGroupNode(m_treePositions[module]).Nodes.Add(node);
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Remembers the programs (.exe) of a module, to find them running.
+        /// Remembers the programs (.exe) of a module, to find them running, and returns the module's
+        /// TREE_POS with its $key$ texts taken from the module's language table.
         /// </summary>
-        private void readApplications(string a_strModule)
+        private string readModuleDataSet(string a_strModule)
         {
             CTurboDataSet dataset = new CTurboDataSet();
             dataset.readXml(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + "\\SIT\\" + m_strProjectName + "\\" + a_strModule + ".xml");
             CTurboDataTable copyFilesTable = dataset.getTable("_CopyFiles");
-            if (copyFilesTable == null)
+            if (copyFilesTable != null)
             {
-                return;
-            }
-            for (int i = 0; i < copyFilesTable.getRowCount(); i++)
-            {
-                string strFileName = copyFilesTable.getItem("FileName", i).ToLowerInvariant();
-                if (strFileName.EndsWith(".exe"))
+                for (int i = 0; i < copyFilesTable.getRowCount(); i++)
                 {
-                    m_astrApplications.Add(strFileName.Substring(0, strFileName.Length - 4));
+                    string strFileName = copyFilesTable.getItem("FileName", i).ToLowerInvariant();
+                    if (strFileName.EndsWith(".exe"))
+                    {
+                        m_astrApplications.Add(strFileName.Substring(0, strFileName.Length - 4));
+                    }
                 }
             }
+            string strTreePos = CSITRegistry.getModuleValue(m_strProjectName, a_strModule, "TREE_POS") as string;
+            CTurboDataTable languageTable = dataset.getTable("_Language");
+            if (strTreePos == null || strTreePos.IndexOf("$") < 0 || languageTable == null)
+            {
+                return strTreePos;
+            }
+            CLanguageResourceManager rm = new CLanguageResourceManager(languageTable);
+            rm.setLanguage(CSITRegistry.getModuleInstallLanguage(m_strProjectName, a_strModule) ?? m_rm.getLanguage());
+            return CInfoClass.lstring(strTreePos, rm);
         }
 
         private TreeNode getGroupNode(string a_strTreePos)
