@@ -69,5 +69,16 @@ namespace IXRIRIO.SIT
             }
             m_nProgessCount++;
         }
+
+        /// <summary>
+        /// Passes on the progress of a part (a module of the package) unchanged.
+        /// </summary>
+        protected void raiseModuleInstallationEvent(object a_sender, CModuleInstallationProgressEventArgs a_args)
+        {
+            if (moduleInstallationEvent != null)
+            {
+                moduleInstallationEvent(a_sender, a_args);
+            }
+        }
     }
 }
