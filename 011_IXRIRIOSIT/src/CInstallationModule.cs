@@ -95,11 +95,9 @@ namespace IXRIRIO.SIT
                 default:
                     throw new Exception("Unknown PLATFORM");
             }
-            // ID and HIDDEN are optional and default to 0; TREE_POS is the folder of the module in
-            // the tree ("" = below the root).
+            // ID and HIDDEN are optional and default to 0.
             m_nId = info.getRawString("ID") == "" ? 0 : info.getInt("ID");
             m_bHidden = info.getRawString("HIDDEN") != "" && info.getInt("HIDDEN") != 0;
-            m_strTreePos = info.getRawString("TREE_POS");
 
             // An installed module keeps its folder; otherwise INSTALL_PATH of the data set is used.
             m_strInstallPath = CSITRegistry.getInstalledPath(m_strProjectName, m_strName);
@@ -139,6 +137,8 @@ namespace IXRIRIO.SIT
             CInfoClass info = new CInfoClass(m_dataSet.getTable("_Info"));
             m_strDisplayName = info.getString("DISPLAY_NAME", m_rm);
             m_strLongText = info.getString("LONG_TEXT", m_rm);
+            // TREE_POS is the folder path of the module in the tree ("" = below the root).
+            m_strTreePos = info.getString("TREE_POS", m_rm);
         }
 
         private string resolvePath(string a_strPath)
