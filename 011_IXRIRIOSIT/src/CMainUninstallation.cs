@@ -45,8 +45,9 @@ namespace IXRIRIO.SIT
             m_strDisplayName = a_strProjectName;
 
             SortedDictionary<long, List<CUninstallModule>> sortedModules = new SortedDictionary<long, List<CUninstallModule>>();
-            foreach (string strModule in CSITRegistry.getInstalledModules(a_strProjectName))
+            foreach (string strRegistryModule in CSITRegistry.getInstalledModules(a_strProjectName))
             {
+                string strModule = getDataSetName(strRegistryModule);
                 CUninstallModule module = new CUninstallModule(a_owner, strModule, a_strProjectName, a_rm, null);
                 object hidden = CSITRegistry.getModuleValue(a_strProjectName, strModule, "HIDDEN");
                 module.hidden = hidden != null && Convert.ToInt64(hidden) != 0;
@@ -114,6 +115,27 @@ namespace IXRIRIO.SIT
             CLanguageResourceManager rm = new CLanguageResourceManager(languageTable);
             rm.setLanguage(CSITRegistry.getModuleInstallLanguage(m_strProjectName, a_strModule) ?? m_rm.getLanguage());
             return CInfoClass.lstring(strTreePos, rm);
+        }
+
+        /// <summary>
+        /// The module name as its data set file in the project folder writes it (a registry that keeps
+        /// key names only in lower case loses the case the data set paths need).
+        /// </summary>
+        private string getDataSetName(string a_strModule)
+        {
+            string strDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + "\\SIT\\" + m_strProjectName;
+            if (Directory.Exists(strDir))
+            {
+                foreach (string strFile in Directory.GetFiles(strDir, "*.xml"))
+                {
+                    string strName = Path.GetFileNameWithoutExtension(strFile.Replace("\\", "/"));
+                    if (string.Equals(strName, a_strModule, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return strName;
+                    }
+                }
+            }
+            return a_strModule;
         }
 
         private TreeNode getGroupNode(string a_strTreePos)
@@ -377,8 +399,8 @@ namespace IXRIRIO.SIT
         }
 
         /// <summary>
-        /// After a module was marked for removal: modules that only removed modules needed are removed too;
-        /// then every module a kept module needs is kept.
+        /// After a module was marked for removal: hidden and shared modules that only removed modules needed
+        /// are removed too; then every module a kept module needs is kept.
         /// </summary>
         public void checkUnusedModules()
         {
@@ -388,7 +410,7 @@ namespace IXRIRIO.SIT
                 bChanged = false;
                 foreach (CUninstallModule needed in m_modules)
                 {
-                    if (isRemoved(needed))
+                    if (isRemoved(needed) || !(needed.hidden || needed.type == CInstallationModule.TModuleType.Shared))
                     {
                         continue;
                     }

@@ -17,6 +17,7 @@ namespace Divelements.WizardFramework
 
         private WizardPageBase m_selectedPage;
         private WizardPageBase m_pendingPage;
+        private FlowLayoutPanel m_ctrlButtonBar = new FlowLayoutPanel();
         private Button m_ctrlPreviousButton = new Button();
         private Button m_ctrlNextButton = new Button();
         private Button m_ctrlCancelButton = new Button();
@@ -28,15 +29,21 @@ namespace Divelements.WizardFramework
             SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer, true);
             m_ctrlPreviousButton.Text = "< &Back";
             m_ctrlCancelButton.Text = "Cancel";
-            foreach (Button button in new Button[] { m_ctrlPreviousButton, m_ctrlNextButton, m_ctrlCancelButton })
+            // the bar is docked to the bottom; the buttons flow from the right edge
+            m_ctrlButtonBar.Dock = DockStyle.Bottom;
+            m_ctrlButtonBar.Height = BUTTON_BAR_HEIGHT;
+            m_ctrlButtonBar.FlowDirection = FlowDirection.RightToLeft;
+            m_ctrlButtonBar.Padding = new Padding(0, (BUTTON_BAR_HEIGHT - 23) / 2 - 3, 8, 0);
+            foreach (Button button in new Button[] { m_ctrlCancelButton, m_ctrlNextButton, m_ctrlPreviousButton })
             {
                 button.Size = new Size(75, 23);
-                Controls.Add(button);
+                m_ctrlButtonBar.Controls.Add(button);
             }
+            m_ctrlButtonBar.Paint += new PaintEventHandler(m_ctrlButtonBar_Paint);
+            Controls.Add(m_ctrlButtonBar);
             m_ctrlPreviousButton.Click += new EventHandler(m_ctrlPreviousButton_Click);
             m_ctrlNextButton.Click += new EventHandler(m_ctrlNextButton_Click);
             m_ctrlCancelButton.Click += new EventHandler(m_ctrlCancelButton_Click);
-            layoutButtons();
             updatePage();
         }
 
@@ -116,18 +123,9 @@ namespace Divelements.WizardFramework
             Invalidate();
         }
 
-        private void layoutButtons()
+        private void m_ctrlButtonBar_Paint(object sender, PaintEventArgs e)
         {
-            int nTop = Height - BUTTON_BAR_HEIGHT + (BUTTON_BAR_HEIGHT - 23) / 2;
-            m_ctrlCancelButton.Location = new Point(Width - 87, nTop);
-            m_ctrlNextButton.Location = new Point(Width - 175, nTop);
-            m_ctrlPreviousButton.Location = new Point(Width - 250, nTop);
-        }
-
-        protected override void OnResize(EventArgs e)
-        {
-            base.OnResize(e);
-            layoutButtons();
+            e.Graphics.DrawLine(SystemPens.ControlDark, 0, 0, m_ctrlButtonBar.Width, 0);
         }
 
         protected override void OnControlAdded(ControlEventArgs e)
@@ -177,7 +175,6 @@ namespace Divelements.WizardFramework
             base.OnPaint(e);
             Graphics g = e.Graphics;
             int nBarTop = Height - BUTTON_BAR_HEIGHT;
-            g.DrawLine(SystemPens.ControlDark, 0, nBarTop, Width, nBarTop);
             if (m_selectedPage == null)
             {
                 return;
