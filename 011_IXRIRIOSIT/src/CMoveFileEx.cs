@@ -75,7 +75,11 @@ namespace IXRIRIO.SIT
                     string[] astrValue = key.GetValue(PENDING_VALUE) as string[];
                     if (astrValue != null)
                     {
-                        operations.AddRange(astrValue);
+                        foreach (string strValue in astrValue)
+                        {
+                            // an empty string can come back as null
+                            operations.Add(strValue ?? "");
+                        }
                     }
                 }
             }
@@ -94,14 +98,16 @@ namespace IXRIRIO.SIT
         }
 
         /// <summary>
-        /// True when a delete of the file or directory is waiting for the restart.
+        /// True when a delete of the file or directory is waiting for the restart ('/' and '\' count
+        /// alike).
         /// </summary>
         public static bool willBeDeleted(string a_strPath)
         {
             List<string> operations = readOperations();
+            string strEntry = ("\\??\\" + a_strPath).Replace('/', '\\');
             for (int i = 0; i + 1 < operations.Count; i += 2)
             {
-                if (operations[i + 1] == "" && string.Equals(operations[i], "\\??\\" + a_strPath, StringComparison.OrdinalIgnoreCase))
+                if (operations[i + 1] == "" && string.Equals(operations[i].Replace('/', '\\'), strEntry, StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }
