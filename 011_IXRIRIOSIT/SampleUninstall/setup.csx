@@ -30,6 +30,10 @@ if (!Directory.Exists(strInstallPath))
 {
     created.Add(new CDirectoryCreatedAction("SITDemo", "/tmp", null));
 }
+if (!Directory.Exists(strInstallPath + "/Tools"))
+{
+    created.Add(new CDirectoryCreatedAction("Tools", strInstallPath, null));
+}
 Directory.CreateDirectory(strInstallPath + "/Tools");
 File.WriteAllText(strInstallPath + "/demo.txt", "SIT demo");
 File.WriteAllText(strInstallPath + "/demo.cfg", "greeting=Hello");

@@ -337,7 +337,7 @@ namespace IXRIRIO.Tests.SIT
         }
 
         [Fact]
-        public void pendingRestartStopsTheSilentStart()
+        public void pendingRestartStopsTheStart()
         {
             Assert.False(CMoveFileEx.isRestartPending());
             CMoveFileEx.MoveFileEx("\\a_new", "\\a");
@@ -349,6 +349,26 @@ namespace IXRIRIO.Tests.SIT
                 Assert.Equal(new[] { "\\??\\\\a_new", "!\\??\\\\a", "\\??\\\\b" }, ((string[])key.GetValue("PendingFileRenameOperations")).Take(3));
             }
             Assert.Equal(3, CSIT.Main(new string[] { "deu", "/noGui" }));
+
+            // with a window the user is asked; leaving resets the start flag
+            CSIT.setRunning();
+            Timer timer = new Timer();
+            timer.Tick += delegate
+            {
+                foreach (Form box in Application.OpenForms)
+                {
+                    box.Controls.OfType<Button>().First(b => b.Text == "Yes").PerformClick();
+                    timer.Stop();
+                    break;
+                }
+            };
+            timer.Start();
+            Assert.Equal(3, CSIT.Main(new string[] { "eng" }));
+            timer.Dispose();
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\IXRIRIO AG"))
+            {
+                Assert.Equal(0, key.GetValue("SITStart"));
+            }
         }
 
         [Fact]
