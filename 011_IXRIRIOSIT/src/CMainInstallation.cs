@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using IXRIRIO.ResourceManager;
+using IXRIRIO.TriStateTreeView;
 
 namespace IXRIRIO.SIT
 {
@@ -14,13 +14,6 @@ namespace IXRIRIO.SIT
     /// </summary>
     public class CMainInstallation : CInstallObject
     {
-        /// <summary>
-        /// Tree node images of CTriStateTreeView: not installed, installed, partly installed.
-        /// </summary>
-        public const int IMAGE_UNCHECKED = 1;
-        public const int IMAGE_CHECKED = 2;
-        public const int IMAGE_PARTLY = 3;
-
         private List<CInstallationModule> m_modules = new List<CInstallationModule>();
         private CLanguageResourceManager m_rm;
         private string m_strProjectName;
@@ -143,15 +136,12 @@ namespace IXRIRIO.SIT
         /// </summary>
         public int getInstalledVersion(string a_strModuleName)
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\IXRIRIO AG\\SIT\\" + m_strProjectName + "\\" + a_strModuleName))
+            object value = CSITRegistry.getModuleValue(m_strProjectName, a_strModuleName, "VERSION");
+            if (value == null)
             {
-                object value = key == null ? null : key.GetValue("VERSION");
-                if (value == null)
-                {
-                    return -1;
-                }
-                return Convert.ToInt32(value);
+                return -1;
             }
+            return Convert.ToInt32(value);
         }
 
         /// <summary>
@@ -201,7 +191,7 @@ namespace IXRIRIO.SIT
             {
                 if (module.treeNode != null)
                 {
-                    module.selected = module.treeNode.ImageIndex == IMAGE_CHECKED;
+                    module.selected = module.treeNode.ImageIndex == CTriStateTreeView.STATE_CHECKED;
                 }
             }
         }
@@ -304,7 +294,7 @@ namespace IXRIRIO.SIT
             int nImage;
             if (a_node.Tag is CInstallationModule)
             {
-                nImage = ((CInstallationModule)a_node.Tag).selected ? IMAGE_CHECKED : IMAGE_UNCHECKED;
+                nImage = ((CInstallationModule)a_node.Tag).selected ? CTriStateTreeView.STATE_CHECKED : CTriStateTreeView.STATE_UNCHECKED;
             }
             else
             {
@@ -312,11 +302,11 @@ namespace IXRIRIO.SIT
                 foreach (TreeNode child in a_node.Nodes)
                 {
                     int nChildImage = updateNode(child);
-                    nImage = nImage == 0 || nImage == nChildImage ? nChildImage : IMAGE_PARTLY;
+                    nImage = nImage == 0 || nImage == nChildImage ? nChildImage : CTriStateTreeView.STATE_PARTLY;
                 }
                 if (nImage == 0)
                 {
-                    nImage = IMAGE_UNCHECKED;
+                    nImage = CTriStateTreeView.STATE_UNCHECKED;
                 }
             }
             a_node.ImageIndex = nImage;

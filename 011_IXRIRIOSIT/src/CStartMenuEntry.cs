@@ -119,8 +119,8 @@ namespace IXRIRIO.SIT
             string windowsPath       = System.Environment.GetFolderPath(Environment.SpecialFolder.System);
             // Drops the last 9 characters of the System folder path, so a value like
             // "C:\Windows\system32" becomes "C:\Windows"; this assumes the System folder name is
-            // exactly 8 characters plus its separator.
-            windowsPath              = windowsPath.Substring(0, windowsPath.Length - 9);
+            // exactly 8 characters plus its separator. An empty System folder (Mono) stays empty.
+            windowsPath              = windowsPath.Substring(0, Math.Max(0, windowsPath.Length - 9));
             
             // The same placeholder set is applied to directory, icon path and parameters;
             // m_strTargetFile is never substituted, so it must hold a plain file name.

@@ -501,7 +501,7 @@ namespace IXRIRIO.SIT
             // A chosen module brings the modules it needs, a dropped one drops the modules that
             // need it.
             m_Install.readTreeState();
-            if (e.Node.ImageIndex == CMainInstallation.IMAGE_CHECKED)
+            if (e.Node.ImageIndex == CTriStateTreeView.STATE_CHECKED)
             {
                 m_Install.checkNeededModules();
             }
