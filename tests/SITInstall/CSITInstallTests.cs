@@ -5,6 +5,8 @@ using System.Linq;
 using ICSharpCode.SharpZipLib.Zip;
 using IXRIRIO.ResourceManager;
 using IXRIRIO.SIT;
+using IXRIRIO.TriStateTreeView;
+using IXRIRIO.TurboDataSet;
 using Microsoft.Win32;
 using Xunit;
 
@@ -131,6 +133,124 @@ namespace IXRIRIO.Tests.SITInstall
             Assert.Null(Registry.LocalMachine.OpenSubKey("SOFTWARE\\IXRIRIO AG\\SITSample\\Settings"));
             Assert.False(File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\" + PROJECT + "\\Read me.lnk"));
             Assert.Null(moduleValue("SampleTools", "VERSION"));
+        }
+
+        [Fact]
+        public void sharedProjectInstall_installsTheModulesNotInstalledInTheSameOrANewerVersion()
+        {
+            // As CSIT.Main hands on /sharedProjectInstall:<dir>/Shared.dat.
+            pack("Shared.dat", "SampleApp", "SampleTools");
+            string strPath = (m_strPackageDir + "/Shared.dat");
+            CLoadFile.datFileName = Path.GetFileName(strPath);
+            CLoadFile.setAlternateSearchPath(Path.GetDirectoryName(strPath));
+            string[] astrArgs = new string[] { "/sharedProjectInstall:" + strPath };
+
+            Assert.Equal(0, new CNoGuiInstallation().install(astrArgs, m_rm, false, true));
+            Assert.True(File.Exists(s_strInstallDir + "\\readme.txt"));
+            Assert.True(File.Exists(s_strInstallDir + "\\Tools\\tool.txt"));
+
+            File.Delete(s_strInstallDir + "\\readme.txt");
+            File.Delete(s_strInstallDir + "\\Tools\\tool.txt");
+            Registry.LocalMachine.OpenSubKey("SOFTWARE\\IXRIRIO AG\\SIT\\" + PROJECT + "\\SampleTools", true).SetValue("VERSION", 0);
+            Assert.Equal(0, new CNoGuiInstallation().install(astrArgs, m_rm, false, true));
+            Assert.False(File.Exists(s_strInstallDir + "\\readme.txt"));
+            Assert.True(File.Exists(s_strInstallDir + "\\Tools\\tool.txt"));
+        }
+
+        [Fact]
+        public void engine_buildsTheActionsOfTheSamplePackage_dependenciesFirst()
+        {
+            CMainInstallation installation = new CMainInstallation(null, m_rm, true, true);
+
+            // SampleTools comes first in the package but needs SampleApp.
+            Assert.Equal(new string[] { "SampleApp", "SampleTools" }, installation.getInstallOrder().Select(m => m.name));
+            string[] astrRegistry = Enumerable.Repeat("CRegistryInstallAction", 7).ToArray();
+            Assert.Equal(new string[] { "CSaveDataSetAction", "CCopyFileAction", "CCopyFileAction" }.Concat(astrRegistry).Concat(new string[] { "CStartMenuEntry" }),
+                installation.findModule("SampleApp").getInstallActions().Select(a => a.GetType().Name));
+            Assert.Equal(new string[] { "CSaveDataSetAction", "CCopyFileAction" }.Concat(astrRegistry.Skip(1)),
+                installation.findModule("SampleTools").getInstallActions().Select(a => a.GetType().Name));
+            Assert.Equal(19, installation.getInstallActionCount());
+        }
+
+        [Fact]
+        public void copyFileOptions_giveTheirActions_sortedByInstallSortId()
+        {
+            CTurboDataSet dataSet = new CTurboDataSet();
+            CTurboDataTable info = new CTurboDataTable("_Info");
+            info.addColumn("Typ");
+            info.addColumn("Value");
+            foreach (string[] row in new string[][] { new[] { "PROJECT", PROJECT }, new[] { "DISPLAY_NAME", "Options" }, new[] { "VERSION", "0x10" }, new[] { "MODULE_TYPE", "Shared" }, new[] { "PLATFORM", "x86" } })
+            {
+                info.addRow(row);
+            }
+            dataSet.addTable(info);
+            CTurboDataTable copyFiles = new CTurboDataTable("_CopyFiles");
+            foreach (string strColumn in new[] { "FileName", "Dest", "Options", "Execute_Install", "Execute_Uninstall" })
+            {
+                copyFiles.addColumn(strColumn);
+            }
+            copyFiles.addRow(new[] { "setup.bat", "%INSTALL_PATH%", "TEMP_FILE|EXECUTE_INSTALL", "/s", "" });
+            copyFiles.addRow(new[] { "Lib.dll", "%INSTALL_PATH%", "gac | dot_net_interop", "", "" });
+            copyFiles.addRow(new[] { "data.xml", "%INSTALL_PATH%", "KEEP|TURBODATASET", "", "" });
+            dataSet.addTable(copyFiles);
+
+            CInstallationModule module = new CInstallationModule(null, dataSet, "Options", m_rm, "eng", true);
+
+            Assert.Equal(16, module.version);
+            Assert.Equal(new string[] { "CSaveDataSetAction", "CCopyFileActionTemp", "CCopyFileActionTemp", "CCopyFileAction", "CTurboDataSetAction", "CGacInstallAction", "CDotNetInteropAction" }
+                .Concat(Enumerable.Repeat("CRegistryInstallAction", 6)).Concat(new[] { "CExecuteAction", "CDeleteTempFileAction", "CDeleteTempFileAction" }),
+                module.getInstallActions().Select(a => a.GetType().Name));
+            Assert.Equal("Unknown file copy operation!", Assert.Throws<Exception>(() =>
+            {
+                copyFiles.addRow(new[] { "x.dll", "%INSTALL_PATH%", "REGISTER", "", "" });
+                new CInstallationModule(null, dataSet, "Options", m_rm, "eng", true).getInstallActions();
+            }).Message);
+        }
+
+        [Fact]
+        public void moduleChoice_followsTheDependencies()
+        {
+            CMainInstallation installation = new CMainInstallation(null, m_rm, true, true);
+            CInstallationModule app = installation.findModule("SampleApp");
+            CInstallationModule tools = installation.findModule("SampleTools");
+
+            // Dropping the application drops the tools that need it; choosing the tools brings it.
+            app.selected = false;
+            installation.uncheckDependentModules();
+            Assert.False(tools.selected);
+            tools.selected = true;
+            installation.checkNeededModules();
+            Assert.True(app.selected);
+
+            // Without the application the tools miss it, and the tree shows a partly chosen project.
+            app.selected = false;
+            installation.afterModuleCheck();
+            Assert.Equal(CTriStateTreeView.STATE_PARTLY, installation.rootNode.ImageIndex);
+            Assert.Single(installation.getMissingDependencies());
+
+            // An installed application meets the dependency only in the version asked for (2).
+            Registry.LocalMachine.CreateSubKey("SOFTWARE\\IXRIRIO AG\\SIT\\" + PROJECT + "\\SampleApp").SetValue("VERSION", 1);
+            Assert.Single(installation.getMissingDependencies());
+            Registry.LocalMachine.CreateSubKey("SOFTWARE\\IXRIRIO AG\\SIT\\" + PROJECT + "\\SampleApp").SetValue("VERSION", 2);
+            Assert.Empty(installation.getMissingDependencies());
+            installation.checkNeededModules();
+            Assert.False(app.selected);
+        }
+
+        [Fact]
+        public void lockedFile_isWrittenBesideIt_andMovedOverItAtTheRestart()
+        {
+            Directory.CreateDirectory(s_strInstallDir);
+            using (new FileStream(s_strInstallDir + "\\readme.txt", FileMode.Create, FileAccess.Write, FileShare.None))
+            {
+                Assert.Equal(3, new CNoGuiInstallation().install(new string[] { "/noGui" }, m_rm, true, false));
+            }
+
+            string[] astrOperations = (string[])Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Control\\Session Manager").GetValue("PendingFileRenameOperations");
+            Assert.Equal(2, astrOperations.Length);
+            Assert.StartsWith("\\??\\" + s_strInstallDir + "\\readme.txt_", astrOperations[0]);
+            Assert.Equal("!\\??\\" + s_strInstallDir + "\\readme.txt", astrOperations[1]);
+            Assert.Contains("SIT sample application.", File.ReadAllText(astrOperations[0].Substring(4)));
         }
     }
 }
