@@ -24,6 +24,7 @@ namespace IXRIRIO.SIT
         private CLanguageResourceManager m_rm;
         private List<CUninstallModule> m_modules = new List<CUninstallModule>();
         private List<string> m_astrApplications = new List<string>();
+        private Dictionary<CUninstallModule, string> m_treePositions = new Dictionary<CUninstallModule, string>();
         private TreeNode m_rootNode;
         private Control m_invokeControl;
         private int m_nModulesLeft;
@@ -44,8 +45,9 @@ namespace IXRIRIO.SIT
             m_strDisplayName = a_strProjectName;
 
             SortedDictionary<long, List<CUninstallModule>> sortedModules = new SortedDictionary<long, List<CUninstallModule>>();
-            foreach (string strModule in CSITRegistry.getInstalledModules(a_strProjectName))
+            foreach (string strRegistryModule in CSITRegistry.getInstalledModules(a_strProjectName))
             {
+                string strModule = getDataSetName(strRegistryModule);
                 CUninstallModule module = new CUninstallModule(a_owner, strModule, a_strProjectName, a_rm, null);
                 object hidden = CSITRegistry.getModuleValue(a_strProjectName, strModule, "HIDDEN");
                 module.hidden = hidden != null && Convert.ToInt64(hidden) != 0;
@@ -60,7 +62,7 @@ namespace IXRIRIO.SIT
                     sortedModules[nId] = new List<CUninstallModule>();
                 }
                 sortedModules[nId].Add(module);
-                readApplications(strModule);
+                m_treePositions[module] = readModuleDataSet(strModule);
             }
 
             m_rootNode = new TreeNode(m_strDisplayName);
@@ -78,33 +80,62 @@ namespace IXRIRIO.SIT
                     // hidden modules keep a node for their state, outside the tree
                     if (!module.hidden)
                     {
-                        string strTreePos = CSITRegistry.getModuleValue(a_strProjectName, module.name, "TREE_POS") as string;
-                        getGroupNode(strTreePos).Nodes.Add(node);
+                        getGroupNode(m_treePositions[module]).Nodes.Add(node);
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Remembers the programs (.exe) of a module, to find them running.
+        /// Remembers the programs (.exe) of a module, to find them running, and returns the module's
+        /// TREE_POS with its $key$ texts taken from the module's language table.
         /// </summary>
-        private void readApplications(string a_strModule)
+        private string readModuleDataSet(string a_strModule)
         {
             CTurboDataSet dataset = new CTurboDataSet();
             dataset.readXml(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + "\\SIT\\" + m_strProjectName + "\\" + a_strModule + ".xml");
             CTurboDataTable copyFilesTable = dataset.getTable("_CopyFiles");
-            if (copyFilesTable == null)
+            if (copyFilesTable != null)
             {
-                return;
-            }
-            for (int i = 0; i < copyFilesTable.getRowCount(); i++)
-            {
-                string strFileName = copyFilesTable.getItem("FileName", i).ToLowerInvariant();
-                if (strFileName.EndsWith(".exe"))
+                for (int i = 0; i < copyFilesTable.getRowCount(); i++)
                 {
-                    m_astrApplications.Add(strFileName.Substring(0, strFileName.Length - 4));
+                    string strFileName = copyFilesTable.getItem("FileName", i).ToLowerInvariant();
+                    if (strFileName.EndsWith(".exe"))
+                    {
+                        m_astrApplications.Add(strFileName.Substring(0, strFileName.Length - 4));
+                    }
                 }
             }
+            string strTreePos = CSITRegistry.getModuleValue(m_strProjectName, a_strModule, "TREE_POS") as string;
+            CTurboDataTable languageTable = dataset.getTable("_Language");
+            if (strTreePos == null || strTreePos.IndexOf("$") < 0 || languageTable == null)
+            {
+                return strTreePos;
+            }
+            CLanguageResourceManager rm = new CLanguageResourceManager(languageTable);
+            rm.setLanguage(CSITRegistry.getModuleInstallLanguage(m_strProjectName, a_strModule) ?? m_rm.getLanguage());
+            return CInfoClass.lstring(strTreePos, rm);
+        }
+
+        /// <summary>
+        /// The module name as its data set file in the project folder writes it (a registry that keeps
+        /// key names only in lower case loses the case the data set paths need).
+        /// </summary>
+        private string getDataSetName(string a_strModule)
+        {
+            string strDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + "\\SIT\\" + m_strProjectName;
+            if (Directory.Exists(strDir))
+            {
+                foreach (string strFile in Directory.GetFiles(strDir, "*.xml"))
+                {
+                    string strName = Path.GetFileNameWithoutExtension(strFile.Replace("\\", "/"));
+                    if (string.Equals(strName, a_strModule, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return strName;
+                    }
+                }
+            }
+            return a_strModule;
         }
 
         private TreeNode getGroupNode(string a_strTreePos)
@@ -368,8 +399,8 @@ namespace IXRIRIO.SIT
         }
 
         /// <summary>
-        /// After a module was marked for removal: modules that only removed modules needed are removed too;
-        /// then every module a kept module needs is kept.
+        /// After a module was marked for removal: hidden and shared modules that only removed modules needed
+        /// are removed too; then every module a kept module needs is kept.
         /// </summary>
         public void checkUnusedModules()
         {
@@ -379,7 +410,7 @@ namespace IXRIRIO.SIT
                 bChanged = false;
                 foreach (CUninstallModule needed in m_modules)
                 {
-                    if (isRemoved(needed))
+                    if (isRemoved(needed) || !(needed.hidden || needed.type == CInstallationModule.TModuleType.Shared))
                     {
                         continue;
                     }
