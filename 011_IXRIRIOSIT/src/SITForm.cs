@@ -137,7 +137,7 @@ namespace IXRIRIO.SIT
             this.m_ctrlWhatDoYouWantLabel.Name = "m_ctrlWhatDoYouWantLabel";
             this.m_ctrlWhatDoYouWantLabel.Size = new System.Drawing.Size(400, 23);
             this.m_ctrlWhatDoYouWantLabel.TabIndex = 2;
-            this.m_ctrlWhatDoYouWantLabel.Text = "strWhatDoYouWant";
+            this.m_ctrlWhatDoYouWantLabel.Text = "strWhatDoYouWantInstall";
             // 
             // m_ctrlCompleteInstallRadioButton
             // 
@@ -477,7 +477,7 @@ namespace IXRIRIO.SIT
             m_ctrlInstallWizzard.CancelText = m_rm.getString("strCancel");
 
             m_ctrlInstallWelcomeWizardPage.Text = m_rm.getString("strWelcomeInstall").Replace("$INSTALLATION_NAME$", m_Install.displayName);
-            m_ctrlWhatDoYouWantLabel.Text = m_rm.getString("strWhatDoYouWant");
+            m_ctrlWhatDoYouWantLabel.Text = m_rm.getString("strWhatDoYouWantInstall");
             m_ctrlCompleteInstallRadioButton.Text = m_rm.getString("strCompleteInstall");
             m_ctrlModuleInstallRadioButton.Text = m_rm.getString("strModuleInstall");
 
