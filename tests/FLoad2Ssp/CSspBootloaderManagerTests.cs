@@ -128,7 +128,7 @@ namespace IXRIRIO.Tests.FLoad2Ssp
                 manager.setFirmwareFiles(CFirmwareFileStorage.loadFromFirmwareFiles(new[] { strAuxFile, strMainFile }));
                 manager.startFirmwareUpdate();
                 Assert.Null(waitForError(manager));
-                Assert.True(manager.wasLastFirmwareUpdateSuccessful);
+                Assert.True(CSspTestHelper.waitFor(() => manager.wasLastFirmwareUpdateSuccessful, 5000));
                 Assert.Equal(0x4000u, getBootloaderInfos(manager)[0].firmwareDescriptionsRepository[0].startAddress);
             }
             Assert.Equal(mainData, device.targets[0].readFlash(0x4000, 300));
