@@ -43,7 +43,7 @@ namespace IXRIRIO.FLoad2SeggerLib
         /// <summary>
         /// Checks before an update that need the user's answer: a file made for another bootloader
         /// (APP_DESC differs from the device's BootloaderString) is only written when the user agrees.
-        /// Without a message provider such a file is not written.
+        /// Without a message provider nothing can be asked, so the check does not stop the update.
         /// </summary>
         private bool executeUserFeedbackRequiringPreUpdateChecks()
         {
@@ -66,7 +66,7 @@ namespace IXRIRIO.FLoad2SeggerLib
             CTracer.traceWarning("CSeggerDeviceManager.executeUserFeedbackRequiringPreUpdateChecks", "File for \"" + strFileBootloaderString + "\", device \"" + strDeviceBootloaderString + "\"");
             if (messageProvider == null)
             {
-                return false;
+                return true;
             }
             return messageProvider.showWarningMessage(string.Format(CSeggerLibLanguageManager.getString("strBootloaderStringMismatch"), strFileBootloaderString, strDeviceBootloaderString));
         }

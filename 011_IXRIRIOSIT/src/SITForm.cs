@@ -373,8 +373,9 @@ namespace IXRIRIO.SIT
             string[] astrMissing = m_Install.getMissingDependencies();
             if (astrMissing.Length > 0)
             {
-                // Back to the module choice: the install cannot start.
+                // Back to the module choice: the install cannot start, and the tree's choice counts from now on.
                 MessageBox.Show(m_rm.getString("strDependencyMissing") + "\r\n\r\n" + string.Join("\r\n", astrMissing), m_rm.getString("strError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                m_ctrlModuleInstallRadioButton.Checked = true;
                 m_ctrlInstallWizzard.SelectedPage = m_ctrlInstallModuleWizardPage;
                 return;
             }

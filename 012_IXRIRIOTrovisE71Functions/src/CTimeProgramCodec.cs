@@ -9,7 +9,8 @@ namespace IXRIRIO.TrovisE71Functions
     /// Conversions of a day's time program: 96 quarter hours, held as 24 hex characters. Each
     /// character holds four quarter hours, its highest bit first, so the string reads left to
     /// right from 00:00 to 24:00 ("F00000000000000000000000" is on from 00:00 to 01:00).
-    /// CTimeProgramControl offers these under its own name; this class holds them apart from WPF.
+    /// CTimeProgramControl and the time-program functions of CEdit and DistrictHeating.CConvert use
+    /// these conversions; this class holds them apart from WPF.
     /// </summary>
     public static class CTimeProgramCodec
     {

@@ -55,15 +55,16 @@ namespace Divelements.WizardFramework
             get { return m_selectedPage; }
             set
             {
+                m_pendingPage = value;
                 if (value == m_selectedPage)
                 {
                     return;
                 }
-                m_pendingPage = value;
                 if (value != null)
                 {
                     value.raiseBeforeDisplay();
-                    // A BeforeDisplay handler that selected another page has shown that one already.
+                    // A BeforeDisplay handler that selected another page has shown that one already;
+                    // one that selected the shown page has cancelled the switch.
                     if (m_pendingPage != value)
                     {
                         return;

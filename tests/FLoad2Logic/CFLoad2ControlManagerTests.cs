@@ -26,7 +26,19 @@ namespace IXRIRIO.Tests.FLoad2Logic
             deviceManager.changeCommunication(a_strConnection);
             deviceManager.startService();
             Assert.True(CSspTestHelper.waitFor(() => deviceManager.isBootloaderConnected, 10000), "no bootloader");
-            deviceManager.startFirmwareUpdate();
+            // the legacy manager refuses the start while its connection handler still runs
+            Assert.True(CSspTestHelper.waitFor(() =>
+            {
+                try
+                {
+                    deviceManager.startFirmwareUpdate();
+                    return true;
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }, 10000), "update not started");
             CSspTestHelper.waitFor(() => bResult != null, 60000);
             return bResult;
         }

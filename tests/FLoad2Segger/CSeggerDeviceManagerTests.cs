@@ -346,6 +346,10 @@ namespace IXRIRIO.Tests.FLoad2Segger
                 Assert.False(update(manager));
                 Assert.Equal(EDeviceFunctionErrorEnum.IncompatibleFirmware, manager.getDeviceFunctionStatus().errorEnum);
                 Assert.True(device.flash.All(a_n => a_n == 0xFF));
+
+                // Without a message provider nothing can be asked: the update goes on to the device.
+                manager.messageProvider = null;
+                Assert.False(update(manager));
             }
         }
     }

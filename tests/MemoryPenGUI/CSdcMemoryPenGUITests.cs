@@ -66,6 +66,7 @@ namespace IXRIRIO.Tests.MemoryPenGUI
             Assert.Equal(RWParameterErrorEnum.RPE_ERROR_TEXT, parameter.errorEnum);
             Assert.Equal("CRC error in a memory pen block.", m_gui.getParameterErrorText(parameter));
             Assert.Equal("No answer from the memory pen.", m_gui.getParameterErrorEnumText(RWParameterErrorEnum.RPE_NO_ANSWER_FROM_DEVICE));
+            Assert.Equal("DATA", m_gui.getParameterErrorEnumText(RWParameterErrorEnum.DATA));
         }
     }
 }

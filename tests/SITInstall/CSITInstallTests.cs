@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
+using Divelements.WizardFramework;
 using ICSharpCode.SharpZipLib.Zip;
 using IXRIRIO.ResourceManager;
 using IXRIRIO.SIT;
@@ -235,6 +237,66 @@ namespace IXRIRIO.Tests.SITInstall
             Assert.Empty(installation.getMissingDependencies());
             installation.checkNeededModules();
             Assert.False(app.selected);
+        }
+
+        [Fact]
+        public void installWizard_afterAMissingDependency_keepsTheModulePage_andTheTreesChoiceCounts()
+        {
+            // The tools need the application, which the package lacks.
+            pack("Main.dat", "SampleTools");
+            int nErrors = 0;
+            int nStep = 0;
+            int nTicks = 0;
+            bool bButtonsUsable = false;
+            SITForm form = new SITForm(new string[] { "eng" }, m_rm, true);
+            Wizard wizard = form.Controls.OfType<Wizard>().First();
+            Control bar = wizard.Controls.OfType<FlowLayoutPanel>().First();
+            MethodInvoker next = ((Button)bar.Controls[1]).PerformClick;
+            Timer timer = new Timer();
+            timer.Interval = 100;
+            timer.Tick += delegate
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form);
+                if (++nTicks > 600)
+                {
+                    timer.Stop();
+                    (box ?? form).Dispose();
+                    form.Dispose();
+                }
+                else if (box != null)
+                {
+                    nErrors++;
+                    box.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                }
+                else if ((nStep == 0 && wizard.SelectedPage.Name == "m_ctrlInstallWelcomeWizardPage")
+                    || (nStep == 1 && nErrors == 1 && wizard.SelectedPage.Name == "m_ctrlInstallModuleWizardPage"))
+                {
+                    // "Install all modules", then Next again on the module page without a change
+                    nStep++;
+                    wizard.BeginInvoke(next);
+                }
+                else if (nStep == 2 && nErrors == 2 && wizard.SelectedPage.Name == "m_ctrlInstallModuleWizardPage")
+                {
+                    nStep++;
+                    bButtonsUsable = bar.Controls[0].Enabled && bar.Controls[2].Enabled;
+                    CTriStateTreeView tree = wizard.Controls.Find("m_ctrlTreeView", true).OfType<CTriStateTreeView>().First();
+                    tree.toggleNode(tree.Nodes[0], TreeViewAction.ByMouse);
+                    wizard.BeginInvoke(next);
+                }
+                else if (nStep == 3 && wizard.SelectedPage is FinishPage)
+                {
+                    timer.Stop();
+                    wizard.BeginInvoke(next);
+                }
+            };
+            timer.Start();
+            Application.Run(form);
+            timer.Dispose();
+
+            Assert.True(nTicks <= 600, "the wizard did not reach its finish page");
+            Assert.Equal(2, nErrors);
+            Assert.True(bButtonsUsable, "Back and Cancel on the module page shown again");
+            Assert.Null(moduleValue("SampleTools", "VERSION"));
         }
 
         [Fact]

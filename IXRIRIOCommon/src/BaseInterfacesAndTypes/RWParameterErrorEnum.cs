@@ -4,10 +4,10 @@ using System.Collections.Generic;
 namespace IXRIRIO.BaseInterfacesAndTypes
 {
     /// <summary>
-    /// Result of a parameter request; errors are flags that may be ORed. Every "no error" spelling
+    /// Result of a parameter request. Every "no error" spelling
     /// the parts use is 0, and eReadError (text in errorText) is RPE_ERROR_TEXT.
     /// </summary>
-    [Flags] public enum RWParameterErrorEnum
+    public enum RWParameterErrorEnum
     {
         NoError = 0,
         noError = 0,
