@@ -100,7 +100,7 @@ namespace IXRIRIO.Tests.SIT
             new CSaveDataSetAction(set, a_strModule, a_strProject, m_rm, false).install(a_created);
         }
 
-        private static void clickNext(Wizard a_wizard)
+        internal static void clickNext(Wizard a_wizard)
         {
             // the button bar holds Cancel, Next/Finish, Back from the right; clicked after the timer's tick,
             // as a modal box opened inside a tick would stop the timer

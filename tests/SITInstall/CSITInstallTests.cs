@@ -7,6 +7,7 @@ using Divelements.WizardFramework;
 using ICSharpCode.SharpZipLib.Zip;
 using IXRIRIO.ResourceManager;
 using IXRIRIO.SIT;
+using IXRIRIO.Tests.SIT;
 using IXRIRIO.TriStateTreeView;
 using IXRIRIO.TurboDataSet;
 using Microsoft.Win32;
@@ -251,7 +252,6 @@ namespace IXRIRIO.Tests.SITInstall
             SITForm form = new SITForm(new string[] { "eng" }, m_rm, true);
             Wizard wizard = form.Controls.OfType<Wizard>().First();
             Control bar = wizard.Controls.OfType<FlowLayoutPanel>().First();
-            MethodInvoker next = ((Button)bar.Controls[1]).PerformClick;
             Timer timer = new Timer();
             timer.Interval = 100;
             timer.Tick += delegate
@@ -260,7 +260,8 @@ namespace IXRIRIO.Tests.SITInstall
                 if (++nTicks > 600)
                 {
                     timer.Stop();
-                    (box ?? form).Dispose();
+                    if (box != null)
+                        box.Dispose();
                     form.Dispose();
                 }
                 else if (box != null)
@@ -273,7 +274,7 @@ namespace IXRIRIO.Tests.SITInstall
                 {
                     // "Install all modules", then Next again on the module page without a change
                     nStep++;
-                    wizard.BeginInvoke(next);
+                    CSITUninstallTests.clickNext(wizard);
                 }
                 else if (nStep == 2 && nErrors == 2 && wizard.SelectedPage.Name == "m_ctrlInstallModuleWizardPage")
                 {
@@ -281,12 +282,12 @@ namespace IXRIRIO.Tests.SITInstall
                     bButtonsUsable = bar.Controls[0].Enabled && bar.Controls[2].Enabled;
                     CTriStateTreeView tree = wizard.Controls.Find("m_ctrlTreeView", true).OfType<CTriStateTreeView>().First();
                     tree.toggleNode(tree.Nodes[0], TreeViewAction.ByMouse);
-                    wizard.BeginInvoke(next);
+                    CSITUninstallTests.clickNext(wizard);
                 }
                 else if (nStep == 3 && wizard.SelectedPage is FinishPage)
                 {
                     timer.Stop();
-                    wizard.BeginInvoke(next);
+                    CSITUninstallTests.clickNext(wizard);
                 }
             };
             timer.Start();
