@@ -88,10 +88,9 @@ namespace IXRIRIO.Tests.FLoad2Segger
         }
 
         /// <summary>
-        /// Starts a single function (retrying while the previous one still leaves its thread) and
-        /// waits for its end.
+        /// Starts a single function, retrying while the previous one still leaves its thread.
         /// </summary>
-        private static CDeviceFunctionStatusInfo run(CSeggerDeviceManager a_manager, Action a_start, string a_strFunction)
+        private static void start(Action a_start, string a_strFunction)
         {
             waitFor(() =>
             {
@@ -105,6 +104,14 @@ namespace IXRIRIO.Tests.FLoad2Segger
                     return false;
                 }
             }, "the start of " + a_strFunction);
+        }
+
+        /// <summary>
+        /// Starts a single function and waits for its end.
+        /// </summary>
+        private static CDeviceFunctionStatusInfo run(CSeggerDeviceManager a_manager, Action a_start, string a_strFunction)
+        {
+            start(a_start, a_strFunction);
             CDeviceFunctionStatusInfo status = null;
             waitFor(() => (status = a_manager.getDeviceFunctionStatus()) != null && status.name == a_strFunction && status.progress == 100, a_strFunction);
             return status;
@@ -114,7 +121,7 @@ namespace IXRIRIO.Tests.FLoad2Segger
         {
             ManualResetEvent finished = new ManualResetEvent(false);
             a_manager.firmwareUpdateFinishedEvent += (a_sender, a_args) => finished.Set();
-            a_manager.startFirmwareUpdate();
+            start(a_manager.startFirmwareUpdate, "the update");
             Assert.True(finished.WaitOne(30000), "update finished");
             return a_manager.wasLastFirmwareUpdateSuccessful;
         }
