@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.SdcMemoryPenGUI;
 using Xunit;
@@ -21,25 +20,8 @@ namespace IXRIRIO.Tests.MemoryPenGUI
 
         private CReadWriteParameter transfer(bool a_bWrite, string a_strId, string a_strData)
         {
-            IClientConnection connection = m_gui.remoteClientConnection;
             List<CReadWriteParameter> parameters = new List<CReadWriteParameter>() { new CReadWriteParameter() { id = a_strId, data = a_strData } };
-            if (a_bWrite)
-            {
-                connection.writeGroupAsync("g", parameters);
-            }
-            else
-            {
-                connection.readGroupAsync("g", parameters);
-            }
-            RWParameterErrorEnum error;
-            byte nProgress;
-            do
-            {
-                Thread.Sleep(20);
-                connection.getAsyncGroupState("g", out error, out nProgress);
-            }
-            while (nProgress < 100);
-            connection.clearGroup("g");
+            MemoryPen.CSdcMemoryPenTests.run(m_gui.remoteClientConnection, a_bWrite, parameters);
             return parameters[0];
         }
 
