@@ -73,6 +73,10 @@ namespace IXRIRIO.FLoad2SeggerLib.DeviceFunctions
                 {
                     this.m_currentDeviceFunction.run();
                 }
+                else if (!this.m_bCyclicThread)
+                {
+                    continue;
+                }
                 // In non-cyclic mode the slot is freed after a single run, which lets
                 // startDeviceFunctionAsync accept the next function; in cyclic mode the same
                 // function runs again every 100 ms.
