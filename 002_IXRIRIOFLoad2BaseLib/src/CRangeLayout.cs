@@ -84,7 +84,7 @@ namespace IXRIRIO.FLoad2BaseLib
         bIsRangeFound = false;
         foreach (CRange subRangeToCompare in a_rangeLayoutToCompare.subRangesList)
         {
-          if (subRange.startAddress == subRangeToCompare.startAddress)
+          if ((subRange.startAddress == subRangeToCompare.startAddress) && subRangeToCompare.fitRangeInMe(subRange))
           {
             bIsRangeFound = true;
             break;

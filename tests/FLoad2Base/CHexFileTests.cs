@@ -155,6 +155,7 @@ namespace IXRIRIO.Tests.FLoad2Base
 
             Assert.True(smaller.isCompatibleTo(layout));
             Assert.False(layout.isCompatibleTo(smaller));
+            Assert.False(layout.isCompatibleTo(CRangeLayout.create(device, new List<CRange> { new CRange(0x1000, 0x10FF), new CRange(0x1400, 0x1FFF) })));
             Assert.Equal(1, layout.getRangeIndex(new CRange(0x1400, 0x14FF)));
             Assert.Equal("A sub range does not fit into the device range.", Assert.Throws<ArgumentException>(() =>
                 CRangeLayout.create(device, new List<CRange> { new CRange(0x0F00, 0x10FF) })).Message);
