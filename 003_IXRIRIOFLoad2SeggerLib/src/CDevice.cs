@@ -28,6 +28,7 @@ namespace IXRIRIO.FLoad2SeggerLib
         /// </summary>
         private bool m_bCyclicFunctionEnabling = true;
         private CDeviceFunctionThread m_normalThread;
+        private readonly object m_threadRoutingLock = new object();
 
         #region Constructors
         /// <summary>
@@ -192,18 +193,20 @@ namespace IXRIRIO.FLoad2SeggerLib
         /// </summary>
         private void updateDeviceFunctionThreadsInternal()
         {
-            this.m_normalThread.allowRunning(false);
-            this.m_cyclicThread.allowRunning(false);
+            lock (m_threadRoutingLock) {
+                this.m_normalThread.allowRunning(false);
+                this.m_cyclicThread.allowRunning(false);
 
-            if (this.m_normalThread.hasWork) {
-                // normal function has highest priority
-                this.m_normalThread.allowRunning(true);
-            }
-            else {
-                //check cyclic thread if it has any functions or is disabled
-                if (this.m_bCyclicFunctionEnabling && this.m_cyclicThread.hasWork) {
-                    // cyclic thread is active
-                    this.m_cyclicThread.allowRunning(true);
+                if (this.m_normalThread.hasWork) {
+                    // normal function has highest priority
+                    this.m_normalThread.allowRunning(true);
+                }
+                else {
+                    //check cyclic thread if it has any functions or is disabled
+                    if (this.m_bCyclicFunctionEnabling && this.m_cyclicThread.hasWork) {
+                        // cyclic thread is active
+                        this.m_cyclicThread.allowRunning(true);
+                    }
                 }
             }
         }
