@@ -299,10 +299,9 @@ namespace IXRIRIO.FLoad2SeggerLib
                                 nMaxBaudRateValue = readMaxBaudRateFunction.result;
                                 int nInitialBaudRateValue = Int32.Parse(getCommunicationParameterValue("baudrate"));
 
-                                // This compares against m_nInitialBaudRate, which still holds a
-                                // setting or 0 at this point. The rate currently in use is only
-                                // stored into it on the next line.
-                                if (nMaxBaudRateValue > m_nInitialBaudRate)
+                                // Only a rate other than the one in use is set, so a later
+                                // description change keeps the rate stored on the first change.
+                                if ((nMaxBaudRateValue > m_nInitialBaudRate) && (nMaxBaudRateValue != nInitialBaudRateValue))
                                 {
                                     CTracer.traceInfo("CSeggerDeviceManager.onDeviceChangedEvent", "Device supports higher baud rate \"" + nMaxBaudRateValue + "\" ... changing baud rate ...");
 
@@ -321,14 +320,14 @@ namespace IXRIRIO.FLoad2SeggerLib
                                 device.setCyclicFunctionEnabling(true);
                             }
 
+                            m_deviceState = LegacyDeviceStates.Connected;
+
                             if (automaticModeEnabled && m_firmwareFile != null)
                             {
                                 // Queued because startFirmwareUpdate takes the same lock again and
                                 // may wait for user feedback.
                                 ThreadPool.QueueUserWorkItem((a_obj) => startFirmwareUpdate());
                             }
-
-                            m_deviceState = LegacyDeviceStates.Connected;
                         }
                         else
                         {

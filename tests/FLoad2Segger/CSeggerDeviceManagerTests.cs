@@ -225,6 +225,9 @@ namespace IXRIRIO.Tests.FLoad2Segger
             {
                 manager.setFirmwareFiles(firmwareFile("COM25"));
                 Assert.True(update(manager));
+                // A second description while connected keeps the rate to restore on loss.
+                device.bootloaderVersion++;
+                waitFor(() => manager.getDeviceMemoryCopy().deviceDescription["BootloaderVersion"] == device.bootloaderVersion.ToString(), "the changed description");
                 Assert.Equal(EDeviceFunctionErrorEnum.NoError, run(manager, manager.startApplication, "CSeggerStartApplicationDeviceFunction").errorEnum);
                 Assert.True(device.isApplicationRunning);
                 waitFor(() => !manager.isBootloaderConnected, "the device lost");
