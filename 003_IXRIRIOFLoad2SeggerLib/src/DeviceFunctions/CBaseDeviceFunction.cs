@@ -171,6 +171,7 @@ namespace IXRIRIO.FLoad2SeggerLib.DeviceFunctions
                 a_function.setClientDeviceCommunication(clientDeviceCommunication);
                 // The child inherits this function's communication object, so both use one
                 // connection.
+                a_function.statusInfo.progress = 0;
                 ThreadPool.QueueUserWorkItem((a_obj) => a_function.run());
                 statusInfo.subFunctionName = a_function.statusInfo.name;
                 while (a_function.statusInfo.progress < 100)
