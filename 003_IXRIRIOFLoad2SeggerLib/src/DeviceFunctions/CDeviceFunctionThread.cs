@@ -134,7 +134,15 @@ namespace IXRIRIO.FLoad2SeggerLib.DeviceFunctions
             {
                 if (m_bAllowRunning || m_bTerminate)
                 {
-                    break;
+                    m_bInSafePosition = false;
+                    Thread.MemoryBarrier();
+                    if (m_bAllowRunning || m_bTerminate)
+                    {
+                        break;
+                    }
+                    m_bInSafePosition = true;
+                    m_triggerSafePositionEvent.Set();
+                    continue;
                 }
                 // The 100 ms timeout lets the loop notice termination even if the event is never
                 // set.
