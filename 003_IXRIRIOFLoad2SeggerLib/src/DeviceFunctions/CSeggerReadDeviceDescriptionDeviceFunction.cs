@@ -122,7 +122,7 @@ namespace IXRIRIO.FLoad2SeggerLib.DeviceFunctions
                             string strCpuDescription = new System.Text.ASCIIEncoding().GetString(descriptionBytes, 6, nCpuDescriptionLength);
                             int nBootloaderDescriptionLength = descriptionBytes[6 + nCpuDescriptionLength];
                             string strBootLoaderDescription = new System.Text.ASCIIEncoding().GetString(descriptionBytes, 7 + nCpuDescriptionLength, nBootloaderDescriptionLength);
-                            if (this.m_bPasswordModeEnabled && this.m_bootloaderPasswordsList != null)
+                            if (this.m_bPasswordModeEnabled && this.m_bootloaderPasswordsList != null && m_nCurrentPasswordIndex >= 0)
                             {
                                 // check if the password (m_strCurrentPassword) is a valid one
                                 if (this.m_bootloaderPasswordsList[m_nCurrentPasswordIndex].Key != strBootLoaderDescription)
