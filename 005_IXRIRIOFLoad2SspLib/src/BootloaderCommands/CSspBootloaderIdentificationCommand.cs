@@ -134,6 +134,9 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 						// repeat reading
 						if( sspBootolderInfoReadingCommand.bootloaderInfo.Equals( m_lastMainBootloaderInfo ) )
 						{
+							isBootloaderIdentified = scanTimeInMs > 0 ?
+								(DateTime.Now - startTime).TotalMilliseconds > scanTimeInMs :
+								false;
 							Thread.Sleep( 100 );
 							continue;
 						}
