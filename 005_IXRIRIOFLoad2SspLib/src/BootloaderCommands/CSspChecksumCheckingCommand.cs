@@ -83,7 +83,8 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 			checksumCalculationStartCommand.process();
 			if( checksumCalculationStartCommand.isFailed )
 			{
-				// A failed start has already set the error state, so it just stops here.
+				// A failed start leaves the checksum unverified, so it is reported as an error.
+				setError( checksumCalculationStartCommand.errorText );
 				return;
 			}
 
@@ -91,8 +92,8 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 			CSspChecksumCalculationStatusReadingCommand checksumCalculationStatusReadingCommand =
 				new CSspChecksumCalculationStatusReadingCommand(
 					bootloaderCommandActions );
-			// Polls every 100 ms while the status is 2; cancellation and a failed read end the
-			// wait without setting a checksum error.
+			// Polls every 100 ms while the status is 2; cancellation ends the wait without setting
+			// a checksum error, a failed read ends it with an error.
 			do
 			{
 				if( isCancelled )
@@ -103,6 +104,7 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 				checksumCalculationStatusReadingCommand.process();
 				if( checksumCalculationStatusReadingCommand.isFailed )
 				{
+					setError( checksumCalculationStatusReadingCommand.errorText );
 					return;
 				}
 
