@@ -163,9 +163,16 @@ namespace IXRIRIO.FLoad2SspLib
 
 		public override int GetHashCode()
 		{
-			// Stays the reference-based base hash, so equal instances can give different hash
-			// codes.
-			return base.GetHashCode();
+			// Built from fields that Equals compares, so equal instances give the same hash code.
+			unchecked
+			{
+				int hash = 17;
+				hash = hash * 31 + ( bootloaderId == null ? 0 : bootloaderId.GetHashCode() );
+				hash = hash * 31 + ( cpuType == null ? 0 : cpuType.GetHashCode() );
+				hash = hash * 31 + startAddress.GetHashCode();
+				hash = hash * 31 + endAddress.GetHashCode();
+				return hash;
+			}
 		}
 
 		#endregion
