@@ -193,7 +193,7 @@ namespace IXRIRIO.FLoad2SspLib
         m_communicationManager.restart();
 
         // Automatic mode starts an update only when files are loaded; startFirmwareUpdate itself
-        // dereferences the storage without a null check.
+        // returns quietly when no storage is loaded.
         if (this.automaticModeEnabled && m_firmwareFileStorage != null && m_firmwareFileStorage.firmwareFiles.Length > 0) // check if it's possible to start the automatic firmware update, when automatic mode is enabled
           this.startFirmwareUpdate();
 
@@ -496,7 +496,7 @@ namespace IXRIRIO.FLoad2SspLib
       this.wasLastFirmwareUpdateSuccessful = false;
 
       // check if we do have a firmware file
-      if ((m_firmwareFileStorage.firmwareFiles == null) || (m_firmwareFileStorage.firmwareFiles.Length < 1))
+      if ((m_firmwareFileStorage == null) || (m_firmwareFileStorage.firmwareFiles == null) || (m_firmwareFileStorage.firmwareFiles.Length < 1))
         return; // no file, just return
 
       // check bootloader version, to use the appropriate firmware updating command

@@ -99,6 +99,8 @@ namespace IXRIRIO.Tests.FLoad2Ssp
             {
                 ManualResetEvent finished = new ManualResetEvent(false);
                 manager.firmwareUpdateFinishedEvent += (s, e) => finished.Set();
+                // Without loaded files the start returns and queues nothing.
+                manager.startFirmwareUpdate();
                 manager.setFirmwareFiles(CFirmwareFileStorage.loadFromFirmwareFiles(new[] { strFile }));
                 manager.startFirmwareUpdate();
                 Assert.True(finished.WaitOne(20000), "update not finished: " + manager.getDeviceFunctionStatus().errorText);
