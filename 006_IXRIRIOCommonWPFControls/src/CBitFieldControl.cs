@@ -586,9 +586,9 @@ namespace IXRIRIO.CommonWPFControls
             {
                 if ( item == a_item )
                 {
-                    potentialStates.Add( a_item.isSet.HasValue
-                        ? ( a_item.isSet.HasValue ? !a_item.isSet : null )
-                        : null );
+                    potentialStates.Add( m_bCurrentBitFieldState.HasValue
+                        ? m_bCurrentBitFieldState
+                        : ( a_item.isSet.HasValue ? !a_item.isSet : true ) );
                 }
                 else
                 {
