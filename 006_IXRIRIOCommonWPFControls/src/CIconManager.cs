@@ -62,20 +62,21 @@ namespace IXRIRIO.CommonWPFControls
       a_strDirectory = Path.GetDirectoryName(Path.Combine(a_strDirectory, a_strFileName));
       //validat the filename
       a_strFileName = Path.GetFileName(a_strFileName);
+      string strKey = Path.Combine(a_strDirectory, a_strFileName).ToLowerInvariant();
 
-      // The cache key is only the lower-cased file name, so the same name in different directories
-      // shares one entry.
-      if (m_imageCacheDict.ContainsKey(a_strFileName.ToLowerInvariant()))
+      // The cache key is the lower-cased full path, so the same name in different directories
+      // gets separate entries.
+      if (m_imageCacheDict.ContainsKey(strKey))
       {
         // A stored null marks an earlier failure, and it returns null again without a retry.
-        if (m_imageCacheDict[a_strFileName.ToLowerInvariant()] == null)
+        if (m_imageCacheDict[strKey] == null)
         {
           return null;
         }
       }
 
       // A cached image is reloaded when it is owned by another dispatcher.
-      if (!m_imageCacheDict.ContainsKey(a_strFileName.ToLowerInvariant()) || !m_imageCacheDict[a_strFileName.ToLowerInvariant()].CheckAccess())
+      if (!m_imageCacheDict.ContainsKey(strKey) || !m_imageCacheDict[strKey].CheckAccess())
       {
         //create the image
         try
@@ -96,25 +97,25 @@ namespace IXRIRIO.CommonWPFControls
 
           // If a stale cross-thread entry exists, the new image is returned uncached, because Add
           // would throw on the existing key.
-          if (m_imageCacheDict.ContainsKey(a_strFileName.ToLowerInvariant()))
+          if (m_imageCacheDict.ContainsKey(strKey))
           {
             return theResult;
           }
 
           // A null result cached here, with exceptions off, makes later calls for this name return
           // null.
-          m_imageCacheDict.Add(a_strFileName.ToLowerInvariant(), theResult);
+          m_imageCacheDict.Add(strKey, theResult);
         }
         catch (Exception e)
         {
           // Failures are shown to the user once, then cached as null so later calls stay silent.
           CHandledExceptionDlg.show(e);
-          m_imageCacheDict.Add(a_strFileName.ToLowerInvariant(), null);
+          m_imageCacheDict.Add(strKey, null);
           return null;
         }
       }
 
-      return m_imageCacheDict[a_strFileName.ToLowerInvariant()];
+      return m_imageCacheDict[strKey];
     }
 
     /// <summary>
