@@ -385,7 +385,7 @@ namespace IXRIRIO.CommonWPFControls
                 {
                     // CheckAccess guards against reading MainWindow from another thread; off the
                     // UI thread the process module name is used instead.
-                    if( Application.Current != null && Application.Current.CheckAccess() )
+                    if( Application.Current != null && Application.Current.CheckAccess() && Application.Current.MainWindow != null )
                     {
                         a_strCaption = Application.Current.MainWindow.Title;
                     }
@@ -476,7 +476,7 @@ namespace IXRIRIO.CommonWPFControls
             {
                 if( Application.Current != null )
                 {
-                    if( dlg.Icon == null )
+                    if( dlg.Icon == null && Application.Current.CheckAccess() && Application.Current.MainWindow != null )
                     {
                         dlg.Icon = Application.Current.MainWindow.Icon;
                     }
