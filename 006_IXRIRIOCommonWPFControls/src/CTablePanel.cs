@@ -38,9 +38,9 @@ namespace IXRIRIO.CommonWPFControls
         /// Per-row heights and per-column widths computed in measure and reused by arrange and
         /// render.
         /// </summary>
-        static readonly DependencyProperty rowHeightsProperty = DependencyProperty.Register("rowHeights", typeof(double[]), typeof(CTablePanel), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsArrange));
+        static readonly DependencyProperty rowHeightsProperty = DependencyProperty.Register("rowHeights", typeof(double[]), typeof(CTablePanel), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender));
 
-        static readonly DependencyProperty columnWidthsProperty = DependencyProperty.Register("columnWidths", typeof(double[]), typeof(CTablePanel), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsArrange));
+        static readonly DependencyProperty columnWidthsProperty = DependencyProperty.Register("columnWidths", typeof(double[]), typeof(CTablePanel), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender));
 
         private System.Collections.Generic.List<UIElement>[,] m_uiElementArray;
 
