@@ -35,8 +35,8 @@ namespace IXRIRIO.CommonWPFControls
         /// </summary>
         public static object OnCoerceStretch(DependencyObject source, object value)
         {
-            // Each coercion adds another Loaded and SizeChanged handler; widths are recomputed
-            // once per handler.
+            // Each coercion removes the Loaded and SizeChanged handlers and adds them back only
+            // when the value is true.
             ListView listView = source as ListView; 
             if (source is ListView == false)
             {
@@ -47,8 +47,13 @@ namespace IXRIRIO.CommonWPFControls
             {
                 //Subscribe to loaded and size changed events and recalculate the
                 //Column widths
-                listView.Loaded += new RoutedEventHandler(lv_Loaded);
-                listView.SizeChanged += new SizeChangedEventHandler(lv_SizeChanged);
+                listView.Loaded -= new RoutedEventHandler(lv_Loaded);
+                listView.SizeChanged -= new SizeChangedEventHandler(lv_SizeChanged);
+                if ((bool)value)
+                {
+                    listView.Loaded += new RoutedEventHandler(lv_Loaded);
+                    listView.SizeChanged += new SizeChangedEventHandler(lv_SizeChanged);
+                }
             }
             return value;
         }
