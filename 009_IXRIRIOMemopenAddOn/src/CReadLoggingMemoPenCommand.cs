@@ -52,9 +52,8 @@ namespace IXRIRIO.MemopenAddOn
 
     protected override void processStateMachine( bool a_bActionSuccessfull )
     {
-      // Any failure, including one during disconnect, leads to finalDisconnect; once the step is
-      // disconnect, cleanup runs without connecting again.
-      if( !a_bActionSuccessfull )
+      // A failed disconnect still ends in the cleanup of the disconnect step.
+      if( !a_bActionSuccessfull && m_readLoggingOperationStep != TReadLoggingOperationStep.disconnect )
       {
         finalDisconnect();
         return;
