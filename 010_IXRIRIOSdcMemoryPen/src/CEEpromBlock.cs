@@ -549,7 +549,7 @@ namespace IXRIRIO.SdcMemoryPen
                     // The current value is read as signed, which has the same bits as unsigned, so
                     // the mask merge is unaffected.
                     int nValue12 = (int)BitConverter.ToInt32(m_data, nOffset);
-                    int nNewValue12 = (int)System.Math.Round(double.Parse(a_command.rwParameter.data.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture));
+                    int nNewValue12 = (int)(long)System.Math.Round(double.Parse(a_command.rwParameter.data.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture));
                     int nCompleteValue12 = maskAndShiftIntForWrite(a_command, (int)nValue12, nNewValue12);
                     byte[] bytes12 = BitConverter.GetBytes((UInt32)nCompleteValue12);
                     bytes12.CopyTo(m_data, nOffset);                    
@@ -559,7 +559,7 @@ namespace IXRIRIO.SdcMemoryPen
 
                     switchByteOrder(nOffset, a_command.byteLength);
                     int nValue13 = (int)BitConverter.ToInt32(m_data, nOffset);
-                    int nNewValue13 = (int)System.Math.Round(double.Parse(a_command.rwParameter.data.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture));
+                    int nNewValue13 = (int)(long)System.Math.Round(double.Parse(a_command.rwParameter.data.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture));
                     int nCompleteValue13 = maskAndShiftIntForWrite(a_command, (int)nValue13, nNewValue13);
                     byte[] bytes13 = BitConverter.GetBytes((UInt32)nCompleteValue13);
                     bytes13.CopyTo(m_data, nOffset);                    
