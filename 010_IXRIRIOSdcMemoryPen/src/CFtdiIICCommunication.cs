@@ -28,7 +28,7 @@ namespace IXRIRIO.SdcMemoryPen
             // "USB1" selects the second one. A non-numeric tail throws before any device is
             // touched.
             int nPort = int.Parse(a_strConnection.Substring(3));
-            int nId = 0;
+            int nId = -1;
 
             uint nNumDevs = 0;
             if (CFT232RPInvoke.FT_CreateDeviceInfoList(out nNumDevs) != CFT232RPInvoke.FT_STATUS.FT_OK)
@@ -60,8 +60,11 @@ namespace IXRIRIO.SdcMemoryPen
                 }
             }
 
-            // If no adapter matched, nId is still 0 and the first enumerated device is opened. The
-            // type check below then judges whichever device was queried last.
+            // If no adapter matched, nId is still -1 and no device is opened.
+            if (nId < 0)
+            {
+                throw new Exception(rm.getString("strUnableToOpenConnection"));
+            }
             if (CFT232RPInvoke.FT_Open(nId, out m_hDevice) != CFT232RPInvoke.FT_STATUS.FT_OK)
             {
                 throw new Exception(rm.getString("strUnableToOpenConnection"));
