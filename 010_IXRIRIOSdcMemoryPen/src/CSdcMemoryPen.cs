@@ -418,11 +418,11 @@ namespace IXRIRIO.SdcMemoryPen
 
 
 
+            // Set before queuing, so a call right after readGroupAsync returns already sees it as
+            // running.
+            m_bCurrentActionRunning = true;
             ThreadPool.QueueUserWorkItem(g =>
             {
-                // Set inside the worker, so a call right after readGroupAsync returns may not yet
-                // see it as running.
-                m_bCurrentActionRunning = true;
                 try
                 {
                     foreach (var currentBlockToRead in blocksToRead)
@@ -537,11 +537,11 @@ namespace IXRIRIO.SdcMemoryPen
             }
 
             
+            m_bCurrentActionRunning = true;
             ThreadPool.QueueUserWorkItem(g =>
             {
                 try
                 {
-                    m_bCurrentActionRunning = true;
                     var faultedBlocks = new List<CEEpromBlock>();
                     if (!fillWithZeroMode)
                     {
