@@ -171,7 +171,10 @@ namespace IXRIRIO.SIT
 			//if running from other process sit.exe(exe file removed not deleted in use)
 			if(CSIT.selfRunning() && !bSUT)
 			{
-				MessageBox.Show(rm.getString("strSelfRunning"), rm.getString("strError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				if(bNoGui==false)
+				{
+					MessageBox.Show(rm.getString("strSelfRunning"), rm.getString("strError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
 				CSIT.setNotRunning();
 				return CSIT.RETURN_CODE_REBOOT_REQUIRED;
 			}
