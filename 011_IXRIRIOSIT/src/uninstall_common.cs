@@ -442,7 +442,7 @@ namespace IXRIRIO.SIT
 				process.WaitForExit(100);
 				if(form == null)
 				{
-					if((DateTime.Now - startTime).TotalSeconds > 3)
+					if(!m_bNoGui && (DateTime.Now - startTime).TotalSeconds > 3)
 					{
 						form = new CWaitingForm(this.getUninstallText());
 						form.TopLevel = true;
