@@ -13,6 +13,7 @@ namespace IXRIRIO.TrovisE71Functions
         #region definitions
         private IXRIRIO.TV4Interfaces.IEasyCommunicationAdapter m_easyCommunicationAdapter;        
         private int m_nCyclicReadingItemIndex;
+        private bool m_bCyclicReadingStarted;
         /// <summary>
         /// Keyed by item id, so one id can belong to only one control and one role.
         /// </summary>
@@ -61,11 +62,20 @@ namespace IXRIRIO.TrovisE71Functions
         internal void startCyclicReading()
         {
             m_easyCommunicationAdapter.readAsync(m_cyclicReadingItemsList[m_nCyclicReadingItemIndex]);
+            m_bCyclicReadingStarted = true;
         }
 
 
         private void m_easyCommunicationAdapter_errorResultEvent(object a_Sender, IXRIRIO.TV4Interfaces.IErrorEventArg a_EventArgs)
         {
+            // A failed read still advances the cycle so polling keeps running; errors of the
+            // blocking reads before the start begin no chain.
+            if (!m_bCyclicReadingStarted)
+            {
+                return;
+            }
+            m_nCyclicReadingItemIndex = ((m_nCyclicReadingItemIndex == (m_cyclicReadingItemsList.Count - 1)) ? 0 : m_nCyclicReadingItemIndex + 1);
+            m_easyCommunicationAdapter.readAsync(m_cyclicReadingItemsList[m_nCyclicReadingItemIndex]);
         }
 
         private void m_easyCommunicationAdapter_writeAsyncResultEvent(object a_Sender, IXRIRIO.TV4Interfaces.IWriteItemEventArg a_EventArgs)
