@@ -40,13 +40,17 @@ namespace IXRIRIO.TrovisE71Functions
 
         #region IManualLevelControl implementation
         public string localOperationEnabledSspId { get; set; }
-        public bool isLocalOperationEnabled { get; set; }
+        private bool m_isLocalOperationEnabled;
+        public bool isLocalOperationEnabled { get { return m_isLocalOperationEnabled; } set { m_isLocalOperationEnabled = value; onPropertyChanged("isLocalOperationEnabled"); } }
         public string remoteOperationEnabledSspId { get; set; }
-        public bool isRemoteOperationEnabled { get; set; }
+        private bool m_isRemoteOperationEnabled;
+        public bool isRemoteOperationEnabled { get { return m_isRemoteOperationEnabled; } set { m_isRemoteOperationEnabled = value; onPropertyChanged("isRemoteOperationEnabled"); } }
         public string remoteOperationValueSspId { get; set; }
-        public string remoteOperationValue { get; set; }
+        private string m_remoteOperationValue;
+        public string remoteOperationValue { get { return m_remoteOperationValue; } set { m_remoteOperationValue = value; onPropertyChanged("remoteOperationValue"); } }
         public string currentOperationValueSspId { get; set; }
-        public string currentOperationValue { get; set; }
+        private string m_currentOperationValue;
+        public string currentOperationValue { get { return m_currentOperationValue; } set { m_currentOperationValue = value; onPropertyChanged("currentOperationValue"); } }
         /// <summary>
         /// Static values read by x:Static when the XAML loads; set them before the first control is
         /// created.
@@ -134,6 +138,14 @@ namespace IXRIRIO.TrovisE71Functions
 
         #region INotifyPropertyChanged implementation
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        private void onPropertyChanged(string a_propertyName)
+        {
+            System.ComponentModel.PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new System.ComponentModel.PropertyChangedEventArgs(a_propertyName));
+            }
+        }
         #endregion // INotifyPropertyChanged implementation
     }
     public class CControlModeToBoolConverter : IValueConverter
