@@ -616,7 +616,10 @@ namespace IXRIRIO.TrovisE71Functions
             }
 
             // Handebene auslassen
-            simulateButtonClick(m_ctrlButtonEnableManualLevel, false);
+            if (m_CommunicationAdapter.invokeObject != null)
+            {
+                simulateButtonClick(m_ctrlButtonEnableManualLevel, false);
+            }
             controlAktivierung = false;
             m_bReturnCode = false;
         }
