@@ -538,7 +538,8 @@ namespace IXRIRIO.TrovisE71Functions
             }
             // Turning the manual level button off also resets the stem and output buttons and
             // writes OFF to the device.
-            simulateButtonClick(m_ctrlButtonEnableManualLevel, false);
+            if (m_CommunicationAdapter.invokeObject != null)
+                simulateButtonClick(m_ctrlButtonEnableManualLevel, false);
             controlAktivierung = false;
             m_bReturnCode = false;
         }
