@@ -8,6 +8,7 @@ using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.PureBaseTools;
+using System.Globalization;
 
 namespace IXRIRIO.TrovisE71Functions
 {
@@ -484,7 +485,7 @@ namespace IXRIRIO.TrovisE71Functions
                 {
                     m_nAusstehendeKommunikation++;
                     m_ListAusstehendeSchreibKommandos.Add(commandAbsoluteHandMeasuredValueInVolt);
-                    m_CommunicationAdapter.writeAsync(commandAbsoluteHandMeasuredValueInVolt, m_ctrlTextBoxAbsolutePositionFeedback.Value);
+                    m_CommunicationAdapter.writeAsync(commandAbsoluteHandMeasuredValueInVolt, m_ctrlTextBoxAbsolutePositionFeedback.Value * m_nStellungsmeldungsTeiler);
                     m_fLastAbsolutePositionFeedbackValue = m_ctrlTextBoxAbsolutePositionFeedback.Value;
                     m_bAbsolutePositionFeebackValueChanged = false;
                 }
@@ -941,6 +942,7 @@ namespace IXRIRIO.TrovisE71Functions
                 if (m_CommunicationAdapter.invokeObject != null)
                 {
                     Close();
+                    return;
                 }
             }
 
@@ -1170,7 +1172,7 @@ namespace IXRIRIO.TrovisE71Functions
             if (a_ReadEventArgs.item == commandParameterNorminalHandMeasuredValueInPercent)
             {
                 double fWert = 0;
-                if (Double.TryParse(a_ReadEventArgs.Value, out fWert))
+                if (Double.TryParse(a_ReadEventArgs.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out fWert))
                 {
                     // The flag covers the programmatic Value update. Any guard that checks it
                     // while it is set will not count this as a change by the user.
@@ -1182,7 +1184,7 @@ namespace IXRIRIO.TrovisE71Functions
             if (a_ReadEventArgs.item == commandParameterNorminalHandNotificationInPercent)
             {
                 double fWert = 0;
-                if (Double.TryParse(a_ReadEventArgs.Value, out fWert))
+                if (Double.TryParse(a_ReadEventArgs.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out fWert))
                 {
                     m_bDisableNormalizedPositionFeedbackValueWhileWriting = true;
                     m_ctrlTextBoxNormalizedPositionFeedback.Value = fWert;
@@ -1192,7 +1194,7 @@ namespace IXRIRIO.TrovisE71Functions
             if (a_ReadEventArgs.item == commandAbsoluteHandMeasuredValueInVolt)
             {
                 double fWert = 0;
-                if (Double.TryParse(a_ReadEventArgs.Value, out fWert))
+                if (Double.TryParse(a_ReadEventArgs.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out fWert))
                 {
                     m_bDisableAbsolutePositionFeedbackWhileWriting = true;
                     // The divisor is 1 for volts and 2 when the unit read is not 0 (mA). For
@@ -1271,7 +1273,7 @@ namespace IXRIRIO.TrovisE71Functions
         /// </summary>
         protected void m_ctrlNumericSliderNormalizedPositioningValue_valueChangedEvent(object sender, EventArgs e)
         {
-            if (m_ctrlTextBoxNormalizedPositioningValue.hasValidValue)
+            if (m_ctrlTextBoxNormalizedPositioningValue.hasValidValue && !m_bDisableNominalPositionValueEventWhileWriting)
             {
                 m_bNominalPositionValueEventValueChanged = true;
             }
@@ -1279,7 +1281,7 @@ namespace IXRIRIO.TrovisE71Functions
 
         protected void m_ctrlNumericSliderNormalizedPositionFeedback_valueChangedEvent(object sender, EventArgs e)
         {
-            if (m_ctrlTextBoxNormalizedPositionFeedback.hasValidValue)
+            if (m_ctrlTextBoxNormalizedPositionFeedback.hasValidValue && !m_bDisableNormalizedPositionFeedbackValueWhileWriting)
             {
                 m_bNormalizedPositionFeedbackValueChanged = true;
             }
@@ -1287,7 +1289,7 @@ namespace IXRIRIO.TrovisE71Functions
 
         protected void m_ctrlNumericSlicerAbsolutePositionFeedback_valueChangedEvent(object sender, EventArgs e)
         {
-            if (m_ctrlTextBoxAbsolutePositionFeedback.hasValidValue)
+            if (m_ctrlTextBoxAbsolutePositionFeedback.hasValidValue && !m_bDisableAbsolutePositionFeedbackWhileWriting)
             {
                 m_bAbsolutePositionFeebackValueChanged = true;
             }
