@@ -307,9 +307,10 @@ namespace IXRIRIO.TrovisE71Functions
         /// </param> 
         protected void m_ctrlLCDTestButtonSchliessen_Click( object a_oSender, RoutedEventArgs a_EventArgs ) 
         { 
-            // Only sends the end command if the last acknowledged status still has the segments on
-            // or off; the write is then waited for by Window_Closing.
-            if ( m_AktuellerStatus != TLCDStatus.segmentTestBeenden )
+            // Only sends the end command if the last acknowledged or last sent status still has the
+            // segments on or off; the write is then waited for by Window_Closing.
+            if ( m_AktuellerStatus != TLCDStatus.segmentTestBeenden ||
+                 m_UnquittierterStatus != TLCDStatus.segmentTestBeenden )
             {
                 setzeLCDStatus( TLCDStatus.segmentTestBeenden );
             }
