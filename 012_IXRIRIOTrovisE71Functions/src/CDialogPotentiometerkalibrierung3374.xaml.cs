@@ -565,7 +565,11 @@ namespace IXRIRIO.TrovisE71Functions {
         {
             // The timer also serves as a retry for a postponed close, once per interval.
             if (m_bFensterSchliessen == true)
+            {
                 Close();
+                if (!m_Timer.IsEnabled)
+                    return;
+            }
 
             // No new reads are sent after a communication error. A successful write or read clears
             // the flag again.
