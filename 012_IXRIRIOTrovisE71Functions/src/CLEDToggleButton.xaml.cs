@@ -87,9 +87,11 @@ namespace IXRIRIO.TrovisE71Functions
             set
             {
                 this.m_EllipseFillColorActive = value;
-                // The active colour is applied at once, even when the button is unchecked. The
-                // fill matches the state again only after the next toggle or isChecked assignment.
-                this.m_ctrlEllipse.Fill = new SolidColorBrush(this.m_EllipseFillColorActive);
+                // The active colour is applied at once only while the button is checked.
+                if (this.m_ctrlToggleButton.IsChecked == true)
+                {
+                    this.m_ctrlEllipse.Fill = new SolidColorBrush(this.m_EllipseFillColorActive);
+                }
             }
         }
 
@@ -105,9 +107,11 @@ namespace IXRIRIO.TrovisE71Functions
             set
             {
                 this.m_EllipseFillColorInactive = value;
-                // Applied at once, regardless of the current checked state, in the same way as the
-                // active colour.
-                this.m_ctrlEllipse.Fill = new SolidColorBrush(this.m_EllipseFillColorInactive);
+                // The inactive colour is applied at once only while the button is unchecked.
+                if (this.m_ctrlToggleButton.IsChecked != true)
+                {
+                    this.m_ctrlEllipse.Fill = new SolidColorBrush(this.m_EllipseFillColorInactive);
+                }
             }
         }
 
