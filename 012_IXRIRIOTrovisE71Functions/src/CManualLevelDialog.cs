@@ -592,9 +592,9 @@ namespace IXRIRIO.TrovisE71Functions {
             m_ctrlTextBlockStellungsmeldungGroupBoxHeader.Text = CTrovisE71LanguageManager.ressourceManager.getString("strHandebeneStellungsmeldung");
             m_ctrlLabelStellungsmeldungInProzent.Content = CTrovisE71LanguageManager.ressourceManager.getString("strHandebeneStellungsmeldung");
             m_ctrlLabelStellungsmeldungInVolt.Content = CTrovisE71LanguageManager.ressourceManager.getString("strHandebeneStellungsmeldung");
-            m_ctrlLabelNormierteStellungsmeldung.Content = CTrovisE71LanguageManager.ressourceManager.getString("strHandebeneAbsoluteStellungsmeldung");
+            m_ctrlLabelNormierteStellungsmeldung.Content = CTrovisE71LanguageManager.ressourceManager.getString("strHandebeneNormierteStellungsmeldung");
             m_ctrlButtonNormierteStellungsmeldung.Content = CTrovisE71LanguageManager.ressourceManager.getString("strAUS");
-            m_ctrlLabelAbsoluteStellungsmeldung.Content = CTrovisE71LanguageManager.ressourceManager.getString("strHandebeneNormierteStellungsmeldung");
+            m_ctrlLabelAbsoluteStellungsmeldung.Content = CTrovisE71LanguageManager.ressourceManager.getString("strHandebeneAbsoluteStellungsmeldung");
             m_ctrlButtonAbsoluteStellungsmeldung.Content = CTrovisE71LanguageManager.ressourceManager.getString("strAUS");
             m_ctrlLabelFehlermeldungAusgeben.Content = CTrovisE71LanguageManager.ressourceManager.getString("strHandebeneFehlermeldungAusgeben");
             m_ctrlButtonFehlermeldungAusgeben.Content = CTrovisE71LanguageManager.ressourceManager.getString("strAUS");
@@ -1141,6 +1141,7 @@ namespace IXRIRIO.TrovisE71Functions {
             // the error flag set, Window_Closing lets the close through.
             if (m_bFensterSchliessen && m_CommunicationAdapter.invokeObject != null) {
                 Close();
+                return;
             } // end of if statement
 
             // The text is split at the first carriage return. The part before it is shown as the
@@ -1416,6 +1417,14 @@ namespace IXRIRIO.TrovisE71Functions {
                     m_ctrlCheckBoxStangenverstellungAktiv.IsChecked = false;
                     m_ctrlCheckBoxStangenverstellungAktiv.Unchecked += new RoutedEventHandler(this.m_CheckBox_Unchecked);
                     stangenbewegungControlAktivierung = false;
+                    m_bHandebeneStangenverstellungAktiviert = false;
+                    m_StatusBetriebsebene = TStatusBetriebsebene.deaktiviert;
+                    m_ctrlButtonStangeEinfahren.IsChecked = false;
+                    m_ctrlButtonStangeAusfahren.IsChecked = false;
+                    m_ctrlButtonNormierterStellwert.IsChecked = false;
+                    setButtonText(m_ctrlButtonStangeEinfahren);
+                    setButtonText(m_ctrlButtonStangeAusfahren);
+                    setButtonText(m_ctrlButtonNormierterStellwert);
                 } // end of if statement
             } // end of if statement
 
@@ -1497,6 +1506,9 @@ namespace IXRIRIO.TrovisE71Functions {
 
             if (m_bFensterSchliessen) {
                 Close();
+                if (m_CommunicationAdapter.invokeObject == null) {
+                    return;
+                } // end of if statement
             } // end of if statement
 
             // m_nMilliseconds goes 500, 1000, … 5000. At 5000 the trigger is sent, and at the end
@@ -1541,6 +1553,9 @@ namespace IXRIRIO.TrovisE71Functions {
 
             if (m_bFensterSchliessen) {
                 Close();
+                if (m_CommunicationAdapter.invokeObject == null) {
+                    return;
+                } // end of if statement
             } // end of if statement
 
             readDeviceValues();
@@ -1552,21 +1567,21 @@ namespace IXRIRIO.TrovisE71Functions {
         /// </summary>
         protected void m_ctrlNumericSliderNormalizedPositioningValue_valueChangedEvent(object sender, EventArgs e) {
 
-            if (m_ctrlNumericSliderNormierterStellwert.hasValidValue) {
+            if (m_ctrlNumericSliderNormierterStellwert.hasValidValue && !m_bDeaktiviereNormierterStellwertBeiSchreibvorgang) {
                 m_bNormierterStellwertGeaendert = true;
             } // end of if statement
         } // end of m_ctrlNumericSliderNormalizedPositioningValue_valueChangedEvent
 
         protected void m_ctrlNumericSliderNormalizedPositionFeedback_valueChangedEvent(object sender, EventArgs e) {
 
-            if (m_ctrlNumericSliderNormierteStellungsmeldung.hasValidValue) {
+            if (m_ctrlNumericSliderNormierteStellungsmeldung.hasValidValue && !m_bDeaktiviereNormierteStellungsmeldungBeiSchreibvorgang) {
                 m_bNormierteSelltungsmeldungGeaendert = true;
             } // end of if statement
         } // end of m_ctrlNumericSliderNormalizedPositionFeedback_valueChangedEvent
 
         protected void m_ctrlNumericSlicerAbsolutePositionFeedback_valueChangedEvent(object sender, EventArgs e) {
 
-            if (m_ctrlNumericSliderAbsoluteStellungsmeldung.hasValidValue) {
+            if (m_ctrlNumericSliderAbsoluteStellungsmeldung.hasValidValue && !m_bDisableAbsolutePositionFeedbackWhileWriting) {
                 m_bAbsolutePositionFeebackValueChanged = true;
             } // end of if statement
         } // end of m_ctrlNumericSlicerAbsolutePositionFeedback_valueChangedEvent
