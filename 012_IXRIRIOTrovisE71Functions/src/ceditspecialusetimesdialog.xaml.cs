@@ -197,7 +197,7 @@ namespace IXRIRIO.TrovisE71Functions
 
             //comparing selected start and end day
 
-            if (m_ctrlStartDayComboBox.SelectedIndex < m_ctrlEndDayComboBox.SelectedIndex)
+            if (m_ctrlStartMonthComboBox.SelectedIndex == m_ctrlEndMonthComboBox.SelectedIndex && m_ctrlStartDayComboBox.SelectedIndex < m_ctrlEndDayComboBox.SelectedIndex)
             {
                 //validation is ok, special use times have to be from someone to another date
                 return;
@@ -205,7 +205,7 @@ namespace IXRIRIO.TrovisE71Functions
 
             //comparing selected start and end hour
 
-            if (startQuarterCount < endQuarterCount)
+            if (m_ctrlStartMonthComboBox.SelectedIndex == m_ctrlEndMonthComboBox.SelectedIndex && m_ctrlStartDayComboBox.SelectedIndex == m_ctrlEndDayComboBox.SelectedIndex && startQuarterCount < endQuarterCount)
 			{
 				//validation is ok, special use times have to be from someone to another hour
 				return;
@@ -271,10 +271,13 @@ namespace IXRIRIO.TrovisE71Functions
             }
             else
             {
-                a_ctrlTimeMinuteComboBox.ItemsSource = new System.Collections.Generic.List<string>(4) { "00", "15", "30", "45" };
-                if (m_ctrlEndDayComboBox.SelectedIndex == -1)
+                if (a_ctrlTimeMinuteComboBox.Items.Count != 4)
                 {
-                    m_ctrlEndDayComboBox.SelectedIndex = m_ctrlEndDayComboBox.Items.Count - 1;
+                    a_ctrlTimeMinuteComboBox.ItemsSource = new System.Collections.Generic.List<string>(4) { "00", "15", "30", "45" };
+                }
+                if (a_ctrlTimeMinuteComboBox.SelectedIndex == -1)
+                {
+                    a_ctrlTimeMinuteComboBox.SelectedIndex = 0;
                 }
             }
         }
