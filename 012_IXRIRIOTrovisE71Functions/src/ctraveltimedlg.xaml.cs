@@ -306,6 +306,7 @@ namespace IXRIRIO.TrovisE71Functions
             if (m_bFensterSchliessen)
             {
                 Close();
+                return;
             }
 
             // Text up to the first carriage return becomes the message, and the rest, starting
@@ -553,9 +554,9 @@ namespace IXRIRIO.TrovisE71Functions
             // Messanstoß auf jeden Fall zurueck setzen
             if (m_nSeconds >= 8)
             {
-                // The counter is decremented without a matching result, so it can go below zero.
-                // The close checks use <= 0 to allow for this.
-                m_nAusstehendeKommunikation--;
+                // The rewrite is counted as pending like any other request; its result decrements
+                // the counter again.
+                m_nAusstehendeKommunikation++;
                 // Every 8 seconds the trigger is written again, so a measurement stuck by
                 // communication problems gets a fresh trigger.
                 m_communication.writeAsync(commandTrigger, TRIGGER_ON);
