@@ -693,6 +693,7 @@ namespace IXRIRIO.TrovisE71Functions
 			if (m_bFensterSchliessen && m_CommunicationAdapter.invokeObject != null)
 			{
 			    this.Close();
+			    return;
 			}
 
             // Text up to the first carriage return is the message, the rest, including the "\r",
@@ -889,6 +890,14 @@ namespace IXRIRIO.TrovisE71Functions
 					m_ctrlCheckBoxStangenverstellungAktiv.IsChecked = false;
 					m_ctrlCheckBoxStangenverstellungAktiv.Unchecked += new RoutedEventHandler(m_CheckBox_Unchecked);
 					this.stangenbewegungControlAktivierung = false;
+					m_bHandebeneStangenverstellungAktiviert = false;
+					m_StatusBetriebsebene = TStatusBetriebsebene.deaktiviert;
+					m_ctrlButtonStangeEinfahren.IsChecked = false;
+					m_ctrlButtonStangeAusfahren.IsChecked = false;
+					m_ctrlButtonNormierterStellwert.IsChecked = false;
+					this.setButtonText(m_ctrlButtonStangeEinfahren);
+					this.setButtonText(m_ctrlButtonStangeAusfahren);
+					this.setButtonText(m_ctrlButtonNormierterStellwert);
 				}
 			}
 
@@ -978,7 +987,7 @@ namespace IXRIRIO.TrovisE71Functions
 		/// </summary>
 		protected void m_ctrlNumericSliderNormalizedPositioningValue_valueChangedEvent(object sender, EventArgs e)
 		{
-            if (m_ctrlNumericSliderNormierterStellwert.hasValidValue)
+            if (m_ctrlNumericSliderNormierterStellwert.hasValidValue && !m_bDeaktiviereNormierterStellwertBeiSchreibvorgang)
             {
                 m_bNormierterStellwertGeaendert = true;
             }
