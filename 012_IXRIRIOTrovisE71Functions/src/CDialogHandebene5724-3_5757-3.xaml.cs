@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.ComponentModel;
+using System.Globalization;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CommonWPFControls;
@@ -726,7 +727,7 @@ namespace IXRIRIO.TrovisE71Functions
             if (a_ReadEventArgs.item == commandParameterNormierterHandStellwertInProzent)
             {
                 double readValue = 0;
-                if (double.TryParse(a_ReadEventArgs.Value, out readValue))
+                if (double.TryParse(a_ReadEventArgs.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out readValue))
                 {
                     // Setzen des TextBox-Wertes wird dazu führen, dass der NumericSlider ein Value_Changed Event feuert, was wiederum zu einem write mit dem soeben gelesenen Wert führt. Das würde das Gerät unnötigerweise stärker belasten.
                     m_bDisableNominalPositionValueEventWhileWriting = true;
@@ -788,7 +789,7 @@ namespace IXRIRIO.TrovisE71Functions
         /// </summary>
         protected void m_ctrlNumericSliderNormalizedPositioningValue_valueChangedEvent(object sender, EventArgs e)
         {
-            if (m_ctrlTextBoxNormalizedPositioningValue.hasValidValue)
+            if (m_ctrlTextBoxNormalizedPositioningValue.hasValidValue && !m_bDisableNominalPositionValueEventWhileWriting)
             {
                 m_bNominalPositionValueEventValueChanged = true;
             }
