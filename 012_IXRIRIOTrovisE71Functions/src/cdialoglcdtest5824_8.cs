@@ -393,7 +393,8 @@ namespace IXRIRIO.TrovisE71Functions
         { 
             // beim Schließen des Fensters muss der Status wieder auf Segmenttest aus gesetzt werden, da evtl. vorher
             // alle Segmente eingeschaltet waren.
-            if ( m_AktuellerStatus != TLCDStatus5824_8.segmentUndTastenTestBeenden )
+            if ( m_AktuellerStatus != TLCDStatus5824_8.segmentUndTastenTestBeenden ||
+                 m_UnquittierterStatus != TLCDStatus5824_8.segmentUndTastenTestBeenden )
             {
                 // Both writes are queued before DialogResult closes the window, and Window_Closing
                 // then waits for their acknowledgements.
