@@ -90,17 +90,26 @@ namespace IXRIRIO.TrovisE71Functions
         #endregion // event handler
 
         #region IManualLevelControl implementation
-        public string currentOperationValue { get; set; }
-        public string remoteOperationValue { get; set; }
-        public bool isLocalOperationEnabled { get; set; }
-        public bool isRemoteOperationEnabled { get; set; }
+        private string m_currentOperationValue;
+        public string currentOperationValue { get { return m_currentOperationValue; } set { m_currentOperationValue = value; onPropertyChanged("currentOperationValue"); } }
+        private string m_remoteOperationValue;
+        public string remoteOperationValue { get { return m_remoteOperationValue; } set { m_remoteOperationValue = value; onPropertyChanged("remoteOperationValue"); } }
+        private bool m_isLocalOperationEnabled;
+        public bool isLocalOperationEnabled { get { return m_isLocalOperationEnabled; } set { m_isLocalOperationEnabled = value; onPropertyChanged("isLocalOperationEnabled"); } }
+        private bool m_isRemoteOperationEnabled;
+        public bool isRemoteOperationEnabled { get { return m_isRemoteOperationEnabled; } set { m_isRemoteOperationEnabled = value; onPropertyChanged("isRemoteOperationEnabled"); } }
         #endregion // IManualLevelControl implementation		
 
         #region INotifyPropertyChanged implementation
-        /// <summary>
-        /// Never raised here; the properties are plain auto-properties.
-        /// </summary>
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        private void onPropertyChanged(string a_propertyName)
+        {
+            System.ComponentModel.PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new System.ComponentModel.PropertyChangedEventArgs(a_propertyName));
+            }
+        }
         #endregion // INotifyPropertyChanged implementation
     }
 }
