@@ -327,17 +327,17 @@ namespace IXRIRIO.FLoad2SspLib
       // when there is a command, retrieve info
       if (m_currentBootloaderCommand != null)
       {
-        EDeviceFunctionErrorEnum a_eDeviceFunctionErrorEnum = EDeviceFunctionErrorEnum.None;
+        EDeviceFunctionErrorEnum eDeviceFunctionErrorEnum = EDeviceFunctionErrorEnum.None;
 
         // Any non-empty error text counts as a failure; only a reboot command that ran into its
         // timeout is reported as Timeout.
         if (string.IsNullOrEmpty(m_currentBootloaderCommand.errorText) == false)
         {
-          a_eDeviceFunctionErrorEnum = EDeviceFunctionErrorEnum.Failed;
+          eDeviceFunctionErrorEnum = EDeviceFunctionErrorEnum.Failed;
 
           if ((m_currentBootloaderCommand is CSspRebootCommand) && (((CSspRebootCommand)m_currentBootloaderCommand).isTimeout))
           {
-            a_eDeviceFunctionErrorEnum = EDeviceFunctionErrorEnum.Timeout;
+            eDeviceFunctionErrorEnum = EDeviceFunctionErrorEnum.Timeout;
           }
         }
 
@@ -348,7 +348,7 @@ namespace IXRIRIO.FLoad2SspLib
           (byte)m_currentBootloaderCommand.progress,
           (m_currentBootloaderCommand.currentSubCommand != null ? getActionText(m_currentBootloaderCommand.currentSubCommand) : null),
           (m_currentBootloaderCommand.currentSubCommand != null ? (byte)m_currentBootloaderCommand.currentSubCommand.progress : (byte)0),
-          a_eDeviceFunctionErrorEnum,
+          eDeviceFunctionErrorEnum,
           m_currentBootloaderCommand.errorText);
       }
       else return null;
@@ -457,9 +457,9 @@ namespace IXRIRIO.FLoad2SspLib
                 // files of another protocol are skipped, which leaves gaps in the numbering.
                 for (int i = 1; i <= m_firmwareFileStorage.firmwareFiles.Length; i++)
                 {
-                  CBootloaderProtocol.Variants boot = CBootloaderProtocol.getProtocolTypeOfFile(m_firmwareFileStorage.firmwareFiles[i - 1]);
-                  if (CBootloaderProtocol.isSSP(boot)
-                    || (boot==CBootloaderProtocol.Variants.SSP6)
+                  CBootloaderProtocol.Variants eProtocol = CBootloaderProtocol.getProtocolTypeOfFile(m_firmwareFileStorage.firmwareFiles[i - 1]);
+                  if (CBootloaderProtocol.isSSP(eProtocol)
+                    || (eProtocol==CBootloaderProtocol.Variants.SSP6)
                     )
                     fileListRegistryKey.SetValue(FW_FILE_NAME_REG_KEY_NAME + i.ToString(), m_firmwareFileStorage.firmwareFiles[i - 1].fileName);
                 }

@@ -123,7 +123,7 @@ namespace IXRIRIO.FLoad2SspLib
       string a_strMinutesSinceFirstOfJanuary2000,
       string a_strUpdateCount)
     {
-      DateTime a_initialDateTime = DateTime.MinValue;
+      DateTime lastUpdate = DateTime.MinValue;
       // All fields are parsed as decimal text; overflowing or malformed values throw
       // FormatException or OverflowException.
       UInt32 minutes = UInt32.Parse(a_strMinutesSinceFirstOfJanuary2000);
@@ -132,7 +132,7 @@ namespace IXRIRIO.FLoad2SspLib
       // gives 2000-01-02 00:00.
       if (minutes != UInt32.MaxValue)
       {
-        a_initialDateTime = INITIAL_DATE_TIME.AddMinutes(minutes); // firmware update received by bootloader
+        lastUpdate = INITIAL_DATE_TIME.AddMinutes(minutes); // firmware update received by bootloader
       }
       return new CSspFirmwareDescription(
         byte.Parse(a_strAreasCount),
@@ -141,7 +141,7 @@ namespace IXRIRIO.FLoad2SspLib
         uint.Parse(a_strLength),
         CHexEncoding.getBytes(a_strCRC),
         byte.Parse(a_strStatus),
-        a_initialDateTime,
+        lastUpdate,
         byte.Parse(a_strUpdateCount));
     }
   }

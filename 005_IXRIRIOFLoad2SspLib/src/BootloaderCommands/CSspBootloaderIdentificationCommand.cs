@@ -103,7 +103,7 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 				bool isBootloaderIdentified = false;
 
 				// commands
-				CSspBootloaderInfoReadingCommand sspBootolderInfoReadingCommand =
+				CSspBootloaderInfoReadingCommand sspBootloaderInfoReadingCommand =
 					new CSspBootloaderInfoReadingCommand( bootloaderCommandActions );
 				CSspBootloaderVersionReadingCommand sspBootloaderVersionReadingCommand =
 					new CSspBootloaderVersionReadingCommand( bootloaderCommandActions );
@@ -125,14 +125,14 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 				while( !isCancelled && !isBootloaderIdentified )
 				{
 					// actual bootloader info read
-					sspBootolderInfoReadingCommand.process();
+					sspBootloaderInfoReadingCommand.process();
 
-					if( sspBootolderInfoReadingCommand.bootloaderInfo != null )
+					if( sspBootloaderInfoReadingCommand.bootloaderInfo != null )
 					{
 						// current bootloader info is same as the last main one
 						// so there is no need to post bootloader identified event,
 						// repeat reading
-						if( sspBootolderInfoReadingCommand.bootloaderInfo.Equals( m_lastMainBootloaderInfo ) )
+						if( sspBootloaderInfoReadingCommand.bootloaderInfo.Equals( m_lastMainBootloaderInfo ) )
 						{
 							isBootloaderIdentified = scanTimeInMs > 0 ?
 								(DateTime.Now - startTime).TotalMilliseconds > scanTimeInMs :
@@ -144,7 +144,7 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 						// Stored before the extra reads so a later pass sees it as known even if
 						// this pass is cancelled.
 						m_lastMainBootloaderInfo =
-							sspBootolderInfoReadingCommand.bootloaderInfo;
+							sspBootloaderInfoReadingCommand.bootloaderInfo;
 
 						if( isCancelled )
 						{
@@ -197,10 +197,10 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 									
 									// Info is read again for this target; a null result stops the
 									// target loop but still stores what was collected.
-									sspBootolderInfoReadingCommand.process();
+									sspBootloaderInfoReadingCommand.process();
 									// assign firmware description repository
-									if(sspBootolderInfoReadingCommand.bootloaderInfo == null)break;
-									sspBootolderInfoReadingCommand.bootloaderInfo.firmwareDescriptionsRepository =
+									if(sspBootloaderInfoReadingCommand.bootloaderInfo == null)break;
+									sspBootloaderInfoReadingCommand.bootloaderInfo.firmwareDescriptionsRepository =
 										dauFirmwareDescriptionsReadingCommand.firmwareDescriptionsRepository;
 
 									if( isCancelled )
@@ -209,17 +209,17 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 									}
 
 									sspBootloaderVersionReadingCommand.process();
-									sspBootolderInfoReadingCommand.bootloaderInfo.bootloaderVersion =
+									sspBootloaderInfoReadingCommand.bootloaderInfo.bootloaderVersion =
 										sspBootloaderVersionReadingCommand.bootloaderVersion;
 
-									bootloaderInfos.Add( sspBootolderInfoReadingCommand.bootloaderInfo );
+									bootloaderInfos.Add( sspBootloaderInfoReadingCommand.bootloaderInfo );
 								}
 							}
 							// Reads descriptions from index 1 again after the other targets, with
 							// the result discarded.
-							CSspEntireFirmwareDescriptionsReadingCommand FirstTargetID =
+							CSspEntireFirmwareDescriptionsReadingCommand firstTargetDescriptionsReadingCommand =
 										 new CSspEntireFirmwareDescriptionsReadingCommand( bootloaderCommandActions,1);
-							FirstTargetID.process();
+							firstTargetDescriptionsReadingCommand.process();
 						}
 
 						// The stored array is what initialize restores on a later run.

@@ -49,18 +49,17 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 
       List<CHexDataBlock> readHexDataBlockList  = new List<CHexDataBlock>( m_firmwareDescriptionsRepository.count );
       uint nFirmwareRegionNextStartAddress      = 0;
-      int nAlreadyReadFirmwareRegionSize        = 0;
+      int nRemainingFirmwareRegionSize        = 0;
       byte[] arrayReadFirmwareRegionBytes       = null;
       List<byte> readFirmwareRegionByteList     = null;
 
       foreach( CSspFirmwareDescription firmwareDescription in m_firmwareDescriptionsRepository )
       {
         nFirmwareRegionNextStartAddress   = firmwareDescription.startAddress;
-        // Holds the bytes still to read in this region, despite its name.
-        nAlreadyReadFirmwareRegionSize    = (int)firmwareDescription.length;
-        readFirmwareRegionByteList        = new List<byte>( nAlreadyReadFirmwareRegionSize );
+        nRemainingFirmwareRegionSize    = (int)firmwareDescription.length;
+        readFirmwareRegionByteList        = new List<byte>( nRemainingFirmwareRegionSize );
 
-        while( nAlreadyReadFirmwareRegionSize > 0 )
+        while( nRemainingFirmwareRegionSize > 0 )
         {
           if( isCancelled )
           {
@@ -87,21 +86,21 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
             return ;
           }
 
-          arrayReadFirmwareRegionBytes  = CHexEncoding.getBytes( (string)rwAddr.data );
+          arrayReadFirmwareRegionBytes  = CHexEncoding.getBytes( rwAddr.data );
 
           // A reply longer than what remains is cut off, so the block never goes past the region's
           // length.
-          if( arrayReadFirmwareRegionBytes.Length > nAlreadyReadFirmwareRegionSize )
+          if( arrayReadFirmwareRegionBytes.Length > nRemainingFirmwareRegionSize )
           {
-            byte[] newReadFirmwareRegionBytes = new byte[ nAlreadyReadFirmwareRegionSize ];
-            Array.Copy( arrayReadFirmwareRegionBytes, 0, newReadFirmwareRegionBytes, 0, nAlreadyReadFirmwareRegionSize );
+            byte[] newReadFirmwareRegionBytes = new byte[ nRemainingFirmwareRegionSize ];
+            Array.Copy( arrayReadFirmwareRegionBytes, 0, newReadFirmwareRegionBytes, 0, nRemainingFirmwareRegionSize );
 
             arrayReadFirmwareRegionBytes      = newReadFirmwareRegionBytes;
           }
           
           readFirmwareRegionByteList.AddRange( arrayReadFirmwareRegionBytes );
           nFirmwareRegionNextStartAddress  += (uint)arrayReadFirmwareRegionBytes.Length;
-          nAlreadyReadFirmwareRegionSize   -= arrayReadFirmwareRegionBytes.Length;
+          nRemainingFirmwareRegionSize   -= arrayReadFirmwareRegionBytes.Length;
 
           // Steps are estimated from the first reply's size. Example: 4096 bytes in replies of 256
           // gives 16 steps.

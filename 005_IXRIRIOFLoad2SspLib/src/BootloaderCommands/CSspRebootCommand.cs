@@ -78,7 +78,7 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
         }
 
         DateTime         startTime               = DateTime.Now;
-        CReadWriteParameter  rwPrbp;
+        CReadWriteParameter  rebootParameter;
         TimeSpan         timeSpanDifference;
         do
         {
@@ -88,14 +88,14 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
           }
 
           finishedProgressStepsCount++;
-          rwPrbp                              = new CReadWriteParameter(); 
-          rwPrbp.id                           = "$$BOOTLOADER_220_REBOOT_DEVICE";
-          bootloaderCommandActions.writeParameters( new List<CReadWriteParameter>() { rwPrbp } );
+          rebootParameter                              = new CReadWriteParameter(); 
+          rebootParameter.id                           = "$$BOOTLOADER_220_REBOOT_DEVICE";
+          bootloaderCommandActions.writeParameters( new List<CReadWriteParameter>() { rebootParameter } );
           timeSpanDifference                  = DateTime.Now - startTime;
         }
-        while( timeSpanDifference.Seconds <= 5 && rwPrbp.errorEnum == RWParameterErrorEnum.Timeout );
+        while( timeSpanDifference.Seconds <= 5 && rebootParameter.errorEnum == RWParameterErrorEnum.Timeout );
 
-        if( rwPrbp.errorEnum == RWParameterErrorEnum.NoError )
+        if( rebootParameter.errorEnum == RWParameterErrorEnum.NoError )
         {
           //Reboot durchführen
 
@@ -134,8 +134,8 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
         }
         else
         {
-          isTimeout = rwPrbp.errorEnum == RWParameterErrorEnum.Timeout;
-          handleParameterError( rwPrbp );
+          isTimeout = rebootParameter.errorEnum == RWParameterErrorEnum.Timeout;
+          handleParameterError( rebootParameter );
         }
       }
       finally
