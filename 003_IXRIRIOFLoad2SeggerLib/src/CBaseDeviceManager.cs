@@ -130,7 +130,7 @@ namespace IXRIRIO.FLoad2SeggerLib
         /// <summary>
         /// Changes the (low-level) client connection to a new one and raises the communicationChanged event.
         /// </summary>
-        /// <param name="a_strConnection">The new connection, e.g. COM1 or Bull Pirate@COM2.</param>
+        /// <param name="a_strConnection">The new connection, e.g. COM1 or Bus Pirate@COM2.</param>
         /// <param name="a_customCommParamsList">
         /// Additional parameters which either override existing values or define non-existing parameters.
         /// </param>

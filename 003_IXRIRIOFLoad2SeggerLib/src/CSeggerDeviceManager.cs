@@ -508,7 +508,7 @@ namespace IXRIRIO.FLoad2SeggerLib
 
                 // Stores the new description, or null for "device lost". The change event is
                 // queued only after the lock is released.
-                m_deviceInstanceData.deviceDescription = (a_devDesc != null) ? a_devDesc : null;
+                m_deviceInstanceData.deviceDescription = a_devDesc;
             }
             ThreadPool.QueueUserWorkItem((a_obj) => onDeviceChangedEvent());
         }

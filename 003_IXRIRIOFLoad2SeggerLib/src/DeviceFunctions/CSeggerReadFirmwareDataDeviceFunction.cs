@@ -129,15 +129,15 @@ namespace IXRIRIO.FLoad2SeggerLib.DeviceFunctions
                 }
             }
 
-            CSeggerCalculateChecksumDeviceFunction sCalculateDeviceFunction =
+            CSeggerCalculateChecksumDeviceFunction checksumFunction =
                 new CSeggerCalculateChecksumDeviceFunction(m_nDeviceStartAddress, m_nDeviceEndAddress);
 
             // The device computes its checksum over the same inclusive range. Only a match
             // produces a result.
-            if (runFunctionAndWait(sCalculateDeviceFunction))
+            if (runFunctionAndWait(checksumFunction))
             {
                 ushort calculatedChecksum = CSeggerChecksum.calculate(data);
-                if (Convert.ToUInt16(sCalculateDeviceFunction.result) != calculatedChecksum)
+                if (Convert.ToUInt16(checksumFunction.result) != calculatedChecksum)
                 {
                     statusInfo.errorEnum = EDeviceFunctionErrorEnum.VALIDATION_FAILED;
                     return;

@@ -37,13 +37,13 @@ namespace IXRIRIO.FLoad2SeggerLib.DeviceFunctions
             // A version of 0 means nothing is written, and no error is set.
             if (m_nFirmwareVersion != 0)
             {
-                byte[] nVersion = BitConverter.GetBytes(m_nFirmwareVersion);
-                byte[] nSubVersion = BitConverter.GetBytes(m_nFirmwareSubVersion);
-                byte[] nFirmwareVersionArray = new byte[4];
-                Array.Copy(nVersion, nFirmwareVersionArray, nVersion.Length);
+                byte[] versionBytes = BitConverter.GetBytes(m_nFirmwareVersion);
+                byte[] subVersionBytes = BitConverter.GetBytes(m_nFirmwareSubVersion);
+                byte[] firmwareVersionBytes = new byte[4];
+                Array.Copy(versionBytes, firmwareVersionBytes, versionBytes.Length);
                 // Layout: bytes 0 and 1 hold the version, bytes 2 and 3 the subversion, both in
                 // host byte order. This is the same layout the version reader parses.
-                Array.Copy(nSubVersion, 0, nFirmwareVersionArray, 2, nSubVersion.Length);
+                Array.Copy(subVersionBytes, 0, firmwareVersionBytes, 2, subVersionBytes.Length);
 
                 int nRetryCounter = 3;
                 CReadWriteParameter readWriteParameter;
@@ -58,7 +58,7 @@ namespace IXRIRIO.FLoad2SeggerLib.DeviceFunctions
 
                     readWriteParameter = new CReadWriteParameter();
                     readWriteParameter.id = "$$BOOTLOADER_20_FW_VERSION";
-                    readWriteParameter.data = CHexEncoding.getString(nFirmwareVersionArray); 
+                    readWriteParameter.data = CHexEncoding.getString(firmwareVersionBytes); 
                     writeParams(new List<CReadWriteParameter>() { readWriteParameter });
 
                     if (readWriteParameter.errorEnum == RWParameterErrorEnum.SUCCESS)
