@@ -183,9 +183,9 @@ namespace IXRIRIO.FLoad2Logic
         [DebuggerStepThrough]
         public void loadFirmwareFiles( String[] a_strFileNames )
         {
-            // Passing 0 as the default protocol means no fallback manager is created when the
+            // Passing None as the default protocol means no fallback manager is created when the
             // files name no protocol.
-            loadFirmwareFiles( a_strFileNames, 0 );
+            loadFirmwareFiles( a_strFileNames, CBootloaderProtocol.Variants.None );
         }
 
         public void loadFirmwareFiles( String[] a_strFileNames, CBootloaderProtocol.Variants a_defaultProtocol )
