@@ -44,8 +44,8 @@ namespace IXRIRIO.CommonWPFControls
             {
                 // When hardware acceleration is disabled for the user, the result is reported as
                 // tier 0 whatever the hardware offers.
-                object regkey = key.GetValue("DisableHWAcceleration");
-                if (regkey != null && (int)regkey != 0)
+                object hwAccelerationValue = key.GetValue("DisableHWAcceleration");
+                if (hwAccelerationValue != null && (int)hwAccelerationValue != 0)
                 {
                     renderTier = 0;
                 }
@@ -70,19 +70,19 @@ namespace IXRIRIO.CommonWPFControls
 
         void setProductDesc()
         {
-            Object[] amattributes = Assembly.GetEntryAssembly().GetCustomAttributes(typeof(AssemblyDescriptionAttribute), false);
-            if (amattributes != null && amattributes.Length > 0)
+            Object[] attributes = Assembly.GetEntryAssembly().GetCustomAttributes(typeof(AssemblyDescriptionAttribute), false);
+            if (attributes != null && attributes.Length > 0)
             {
-                m_ctrlDescTextBlock.Text = ((AssemblyDescriptionAttribute)amattributes[0]).Description;
+                m_ctrlDescTextBlock.Text = ((AssemblyDescriptionAttribute)attributes[0]).Description;
             }
         }
 
         void setProductName()
         {
-            Object[] amattributes = Assembly.GetEntryAssembly().GetCustomAttributes(typeof(AssemblyProductAttribute), false);
-            if (amattributes != null && amattributes.Length > 0)
+            Object[] attributes = Assembly.GetEntryAssembly().GetCustomAttributes(typeof(AssemblyProductAttribute), false);
+            if (attributes != null && attributes.Length > 0)
             {
-                m_ctrlProductTextBlock.Text = ((AssemblyProductAttribute)amattributes[0]).Product;
+                m_ctrlProductTextBlock.Text = ((AssemblyProductAttribute)attributes[0]).Product;
             }
         }
         void setCLRVersion()
@@ -153,15 +153,15 @@ namespace IXRIRIO.CommonWPFControls
                 {
                     if (BetaVersionAttribute.isAssemblyBeta(ass))
                     {
-                        string stringel = ass.ToString();
+                        string strAssemblyEntry = ass.ToString();
                         string filename = ass.CodeBase.Substring(8).Replace("/", "\\");
                         if (File.Exists(filename))
                         {
                             FileInfo info = new FileInfo(filename);
                             DateTime date = info.LastWriteTime;
-                            stringel += ", Date=" + date.Date.ToShortDateString();
+                            strAssemblyEntry += ", Date=" + date.Date.ToShortDateString();
                         }
-                        m_ctrlBetaAssembliesListBox.Items.Add(stringel);
+                        m_ctrlBetaAssembliesListBox.Items.Add(strAssemblyEntry);
                     }
 
                 }

@@ -61,12 +61,12 @@ namespace IXRIRIO.CommonWPFControls
 			// The focused TextBox's text is pushed to its source first. With the default LostFocus
 			// trigger, the last typed value would stay uncommitted when the command runs without
 			// focus leaving the box, e.g. from a shortcut key.
-			TextBox a_txtBox = Keyboard.FocusedElement as TextBox;
-			if (a_txtBox != null)
+			TextBox focusedTextBox = Keyboard.FocusedElement as TextBox;
+			if (focusedTextBox != null)
 			{
-				var a_bindingExp = a_txtBox.GetBindingExpression(TextBox.TextProperty);
-				if (a_bindingExp != null)
-					a_bindingExp.UpdateSource();
+				var bindingExpression = focusedTextBox.GetBindingExpression(TextBox.TextProperty);
+				if (bindingExpression != null)
+					bindingExpression.UpdateSource();
 			}
 			m_execute(a_parameter);
 		}

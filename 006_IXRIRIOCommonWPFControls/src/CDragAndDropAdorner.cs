@@ -28,7 +28,7 @@ namespace IXRIRIO.CommonWPFControls
     /// <summary>
     /// the position when the position is changed this will be used to store the changes
     /// </summary>
-    TranslateTransform m_t=new TranslateTransform();
+    TranslateTransform m_translateTransform=new TranslateTransform();
 
 
     /// <summary>
@@ -43,10 +43,10 @@ namespace IXRIRIO.CommonWPFControls
             m_elementToShow = a_ElementToShow;
 
               //create the translate transform
-            m_t = new TranslateTransform();
+            m_translateTransform = new TranslateTransform();
             // The element is moved only through this transform, so a change of position needs no
             // new layout pass.
-            m_elementToShow.RenderTransform = m_t;
+            m_elementToShow.RenderTransform = m_translateTransform;
           }
 
         /// <summary>
@@ -56,8 +56,8 @@ namespace IXRIRIO.CommonWPFControls
         /// <param name="e"> Event data that is issued by any event that tracks changes to the effective value of this property.</param>
         private static void pointChanged(DependencyObject d,DependencyPropertyChangedEventArgs e)
         {
-            ((CDragAndDropAdorner)d).m_t.X = ((CDragAndDropAdorner)d).position.X;
-            ((CDragAndDropAdorner)d).m_t.Y = ((CDragAndDropAdorner)d).position.Y;
+            ((CDragAndDropAdorner)d).m_translateTransform.X = ((CDragAndDropAdorner)d).position.X;
+            ((CDragAndDropAdorner)d).m_translateTransform.Y = ((CDragAndDropAdorner)d).position.Y;
         }
       
       /// <summary>
@@ -66,7 +66,7 @@ namespace IXRIRIO.CommonWPFControls
       public Point position
       {
           // position is stored in offsets relative to the adorned element; pointChanged copies it
-          // into m_t.
+          // into m_translateTransform.
           get { return (Point)GetValue(positionProperty); }
           set { SetValue(positionProperty, value); }
       }

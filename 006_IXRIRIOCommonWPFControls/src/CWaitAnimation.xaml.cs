@@ -15,7 +15,7 @@ namespace IXRIRIO.CommonWPFControls
         /// <summary>
         /// Time in milliseconds for one full cycle through all nine images.
         /// </summary>
-        public static readonly DependencyProperty roundTimeProperty = DependencyProperty.Register("roundTime", typeof(Int32), typeof(CWaitAnimation), new FrameworkPropertyMetadata((Int32)1000, FrameworkPropertyMetadataOptions.None));
+        public static readonly DependencyProperty roundTimeProperty = DependencyProperty.Register("roundTime", typeof(Int32), typeof(CWaitAnimation), new FrameworkPropertyMetadata(1000, FrameworkPropertyMetadataOptions.None));
         public int roundTime
         {
             get { return (int)GetValue(roundTimeProperty); }

@@ -14,15 +14,15 @@ namespace IXRIRIO.CommonWPFControls
         {
             // Reference font size the default font is divided by: 11 on OS major version 5,
             // otherwise 12.
-            double fWinVersion = 12.0;
+            double fReferenceFontSize = 12.0;
             if (Environment.OSVersion.Version.Major == 5)
             {
-                fWinVersion = 11.0;
+                fReferenceFontSize = 11.0;
             }
             double fDefaultSystemFontSize = (double)TextBlock.FontSizeProperty.DefaultMetadata.DefaultValue;
             // Example: a default font size of 12 on a 12 reference gives exactly 1.0; 15 gives
             // 1.25.
-            defaultZoomFactor = fDefaultSystemFontSize / fWinVersion;
+            defaultZoomFactor = fDefaultSystemFontSize / fReferenceFontSize;
             // Clamp to the dialog slider range of 0.75..2.0 so the default can always be shown on
             // it.
             if (defaultZoomFactor < 0.75)

@@ -120,10 +120,10 @@ namespace IXRIRIO.CommonWPFControls.Wizard
 			CWizardBasePage newPage = (CWizardBasePage) e.NewValue;
 			CWizardBasePage oldPage = (CWizardBasePage) e.OldValue;
 
-			Boolean bMoveInNextDirection = false;
+			Boolean bInverseDirection = false;
 			if (newPage != null)
 			{
-				bMoveInNextDirection = (newPage.nextPage == oldPage);
+				bInverseDirection = (newPage.nextPage == oldPage);
 			}
 
 			AnimationType type = animationType;
@@ -145,7 +145,7 @@ namespace IXRIRIO.CommonWPFControls.Wizard
 						fadeOut(oldPage);
 						break;
 					case AnimationType.MOVE:
-						moveOut(oldPage, bMoveInNextDirection);
+						moveOut(oldPage, bInverseDirection);
 						break;
 					case AnimationType.NONE:
 						inOutAnimation_Completed(this, EventArgs.Empty);
@@ -177,7 +177,7 @@ namespace IXRIRIO.CommonWPFControls.Wizard
 						fadeIn(newPage);
 						break;
 					case AnimationType.MOVE:
-						moveIn(newPage, bMoveInNextDirection);
+						moveIn(newPage, bInverseDirection);
 						break;
 					case AnimationType.NONE:
 						break;
