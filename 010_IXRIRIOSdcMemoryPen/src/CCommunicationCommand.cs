@@ -20,7 +20,7 @@ namespace IXRIRIO.SdcMemoryPen
 
             largeEeprom = a_bDefaultEEpromIsLarge;
 
-            string strAdd;
+            string strAddress;
             string strType = "1";
             string strMaskOrlength = "";
 
@@ -47,7 +47,7 @@ namespace IXRIRIO.SdcMemoryPen
 
             if (nDelemiterPos < 0)
             {                
-                strAdd = strId.Trim();
+                strAddress = strId.Trim();
             }
             else
             {
@@ -59,25 +59,25 @@ namespace IXRIRIO.SdcMemoryPen
                     int nEndType = strId.IndexOf(':');
                     if (nEndType < 0)
                     {
-                        strAdd = strId.Substring(0, nDelemiterPos).Trim();
+                        strAddress = strId.Substring(0, nDelemiterPos).Trim();
                         strType = strId.Substring(nDelemiterPos + 1).Trim();
                     }
                     else
                     {
-                        strAdd = strId.Substring(0, nDelemiterPos).Trim();
+                        strAddress = strId.Substring(0, nDelemiterPos).Trim();
                         strType = strId.Substring(nDelemiterPos + 1, nEndType - nDelemiterPos - 1).Trim();
                         strMaskOrlength = strId.Substring(nEndType + 1).Trim();
                     }
                 }
                 else
                 {
-                    strAdd = strId.Substring(0, nDelemiterPos).Trim();
+                    strAddress = strId.Substring(0, nDelemiterPos).Trim();
                     strMaskOrlength = strId.Substring(nDelemiterPos + 1).Trim();
                 }
             }
             // int.Parse throws on an empty or non-numeric address, so a bad descriptor fails here
             // before any memory is touched.
-            address = int.Parse(strAdd);
+            address = int.Parse(strAddress);
             dataType = (DataType)int.Parse(strType);
 
             //evaluate maskOrlength if available

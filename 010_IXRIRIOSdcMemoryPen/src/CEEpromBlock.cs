@@ -511,7 +511,7 @@ namespace IXRIRIO.SdcMemoryPen
                 case DataType.UInt16Intel:
                     int nValue10 = (int)BitConverter.ToUInt16(m_data, nOffset);
                     int nNewValue10 = (int)System.Math.Round(double.Parse(a_command.rwParameter.data.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture));
-                    int nCompleteValue10 = maskAndShiftIntForWrite(a_command, (int)nValue10, nNewValue10);
+                    int nCompleteValue10 = maskAndShiftIntForWrite(a_command, nValue10, nNewValue10);
                     byte[] bytes10 = BitConverter.GetBytes((UInt16)nCompleteValue10);
                     bytes10.CopyTo(m_data, nOffset);
                     break;
@@ -520,7 +520,7 @@ namespace IXRIRIO.SdcMemoryPen
                     switchByteOrder(nOffset, a_command.byteLength);
                     int nValue11 = (int)BitConverter.ToUInt16(m_data, nOffset);
                     int nNewValue11 = (int)System.Math.Round(double.Parse(a_command.rwParameter.data.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture));
-                    int nCompleteValue11 = maskAndShiftIntForWrite(a_command, (int)nValue11, nNewValue11);
+                    int nCompleteValue11 = maskAndShiftIntForWrite(a_command, nValue11, nNewValue11);
                     byte[] bytes11 = BitConverter.GetBytes((UInt16)nCompleteValue11);
                     bytes11.CopyTo(m_data, nOffset);
                     switchByteOrder(nOffset, a_command.byteLength);
@@ -548,9 +548,9 @@ namespace IXRIRIO.SdcMemoryPen
                 case DataType.UInt32Intel:
                     // The current value is read as signed, which has the same bits as unsigned, so
                     // the mask merge is unaffected.
-                    int nValue12 = (int)BitConverter.ToInt32(m_data, nOffset);
+                    int nValue12 = BitConverter.ToInt32(m_data, nOffset);
                     int nNewValue12 = (int)(long)System.Math.Round(double.Parse(a_command.rwParameter.data.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture));
-                    int nCompleteValue12 = maskAndShiftIntForWrite(a_command, (int)nValue12, nNewValue12);
+                    int nCompleteValue12 = maskAndShiftIntForWrite(a_command, nValue12, nNewValue12);
                     byte[] bytes12 = BitConverter.GetBytes((UInt32)nCompleteValue12);
                     bytes12.CopyTo(m_data, nOffset);                    
                     break;
@@ -558,23 +558,23 @@ namespace IXRIRIO.SdcMemoryPen
                 case DataType.UInt32Motorola:
 
                     switchByteOrder(nOffset, a_command.byteLength);
-                    int nValue13 = (int)BitConverter.ToInt32(m_data, nOffset);
+                    int nValue13 = BitConverter.ToInt32(m_data, nOffset);
                     int nNewValue13 = (int)(long)System.Math.Round(double.Parse(a_command.rwParameter.data.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture));
-                    int nCompleteValue13 = maskAndShiftIntForWrite(a_command, (int)nValue13, nNewValue13);
+                    int nCompleteValue13 = maskAndShiftIntForWrite(a_command, nValue13, nNewValue13);
                     byte[] bytes13 = BitConverter.GetBytes((UInt32)nCompleteValue13);
                     bytes13.CopyTo(m_data, nOffset);                    
                     switchByteOrder(nOffset, a_command.byteLength);
                     break;
 
                 case DataType.Float32Intel:
-                    float nValue1 = float.Parse(a_command.rwParameter.data.Replace(",", "."), CultureInfo.InvariantCulture);
-                    byte[] bytes1 = BitConverter.GetBytes(nValue1);
+                    float fValue1 = float.Parse(a_command.rwParameter.data.Replace(",", "."), CultureInfo.InvariantCulture);
+                    byte[] bytes1 = BitConverter.GetBytes(fValue1);
                     bytes1.CopyTo(m_data, nOffset);
                     break;
 
                 case DataType.Float64Intel:
-                    double nValue2 = double.Parse(a_command.rwParameter.data.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-                    byte[] bytes2 = BitConverter.GetBytes(nValue2);
+                    double fValue2 = double.Parse(a_command.rwParameter.data.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                    byte[] bytes2 = BitConverter.GetBytes(fValue2);
                     bytes2.CopyTo(m_data, nOffset);
                     break;
 
@@ -597,16 +597,16 @@ namespace IXRIRIO.SdcMemoryPen
                 case DataType.Text:
                     // Text longer than byteLength is cut off, shorter text is padded with NUL;
                     // characters outside ASCII are replaced by the encoder.
-                    byte[] btes = System.Text.Encoding.ASCII.GetBytes(a_command.rwParameter.data);
+                    byte[] textBytes = System.Text.Encoding.ASCII.GetBytes(a_command.rwParameter.data);
                     for(int nPos = 0; nPos < a_command.byteLength; nPos++)
                     {
-                        if (nPos >= btes.Length)
+                        if (nPos >= textBytes.Length)
                         {
                           m_data[nOffset + nPos] = (byte)'\0';
                         }
                         else
                         {
-                          m_data[nOffset + nPos] = btes[nPos];
+                          m_data[nOffset + nPos] = textBytes[nPos];
                         }
                     }
                     break;

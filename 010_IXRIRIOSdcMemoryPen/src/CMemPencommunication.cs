@@ -220,12 +220,12 @@ namespace IXRIRIO.SdcMemoryPen
         }
 
         /// <summary>
-        /// An acknowledge at 0x82 is taken to mean the pen has the extra port device.
+        /// An acknowledge at PORT_DEVICE_ADDRESS is taken to mean the pen has the extra port device.
         /// </summary>
         private bool isExpandedMemopen()
         {
             m_iic.sendStart();
-            bool bSendSuccess = m_iic.sendByte(0x82);
+            bool bSendSuccess = m_iic.sendByte(PORT_DEVICE_ADDRESS);
             m_iic.sendStop();
             return bSendSuccess;
         }

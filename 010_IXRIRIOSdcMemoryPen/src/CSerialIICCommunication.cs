@@ -21,17 +21,17 @@ namespace IXRIRIO.SdcMemoryPen
         {
             // Expects a name of the form "COM<n>" with n from 0 to 255; anything else throws while
             // parsing.
-            byte comm = byte.Parse(a_strConnection.Substring(3));
-            string strPort = "COM" + comm + ":";
+            byte nPort = byte.Parse(a_strConnection.Substring(3));
+            string strPort = "COM" + nPort + ":";
             m_hDevice = CSerialPInvoke.CreateFile(strPort, 0xC0000000u,
                 0, IntPtr.Zero, 3,
                 0, IntPtr.Zero);
 
             // Port numbers of 10 and up need the device-namespace form of the name when the plain
             // form fails.
-            if (comm >= 10 && m_hDevice.ToInt32() == -1)
+            if (nPort >= 10 && m_hDevice.ToInt32() == -1)
             {
-                strPort = @"\\.\COM" + comm;
+                strPort = @"\\.\COM" + nPort;
                 m_hDevice = CSerialPInvoke.CreateFile(strPort, 0xC0000000u,
                     0, IntPtr.Zero, 3,
                     0, IntPtr.Zero);
