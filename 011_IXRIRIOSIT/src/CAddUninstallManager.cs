@@ -29,13 +29,13 @@ namespace IXRIRIO.SIT
             {
                 if(action is CRegistryKeyCreatedAction)
                 {
-                    CRegistryKeyCreatedAction a = action as CRegistryKeyCreatedAction;
+                    CRegistryKeyCreatedAction registryKeyAction = action as CRegistryKeyCreatedAction;
                     string strPlatform;
-                    if(a.platform==TPlatform.x86)
+                    if(registryKeyAction.platform==TPlatform.x86)
                         strPlatform="x86";
-                    else if(a.platform==TPlatform.x64)
+                    else if(registryKeyAction.platform==TPlatform.x64)
                         strPlatform="x64";
-                    else if(a.platform==TPlatform.msil)
+                    else if(registryKeyAction.platform==TPlatform.msil)
                         strPlatform="msil";
                     else
                         throw new Exception("Unknown platform!");
@@ -44,8 +44,8 @@ namespace IXRIRIO.SIT
                     // in uninstallPossibleActions.
                     table.addRow(new string[]{
                         "CRegistryKeyCreatedAction",
-                        a.baseKey,
-                        a.newKey+":@"+strPlatform});
+                        registryKeyAction.baseKey,
+                        registryKeyAction.newKey+":@"+strPlatform});
                 }
 
                 // Actions of any other type are silently not remembered; only these two kinds can
@@ -172,11 +172,11 @@ namespace IXRIRIO.SIT
                         {
                             // Rows without ":@" are read as x86 with Param2 taken whole as the key
                             // name.
-                            string strPlatform=row[2];
+                            string strNewKey=row[2];
                             TPlatform platform = TPlatform.x86;
-                            if(strPlatform.IndexOf(":@")>=0)
+                            if(strNewKey.IndexOf(":@")>=0)
                             {
-                                switch (strPlatform.Substring(strPlatform.IndexOf(":@") + 2).ToLower(System.Globalization.CultureInfo.InvariantCulture))
+                                switch (strNewKey.Substring(strNewKey.IndexOf(":@") + 2).ToLower(System.Globalization.CultureInfo.InvariantCulture))
                                 {
                                     case "x86":
                                         platform=TPlatform.x86;
@@ -190,14 +190,14 @@ namespace IXRIRIO.SIT
                                     default:
                                         throw new Exception("Unknown platform!");
                                 }
-                                strPlatform=strPlatform.Substring(0,strPlatform.IndexOf(":@"));
+                                strNewKey=strNewKey.Substring(0,strNewKey.IndexOf(":@"));
                             }
                             // A null resource manager is passed, so getUninstallText must not be
                             // called on these rebuilt actions.
                             uninstallAction = 
                                 new CRegistryKeyCreatedAction(
                                     row[1],
-                                    strPlatform,
+                                    strNewKey,
                                     null,
                                     platform);
                             break;
@@ -215,15 +215,15 @@ namespace IXRIRIO.SIT
 
             // Passes repeat while at least one action succeeds, because removing one item (e.g. an
             // inner folder) can allow another to succeed.
-            bool b = true;
-            while (b && actionColl.Count > 0)
+            bool bAnyRemoved = true;
+            while (bAnyRemoved && actionColl.Count > 0)
             {
-                b = false;
+                bAnyRemoved = false;
                 for (int i = 0; i < actionColl.Count; i++)
                 {
                     if (actionColl[i].uninstall())
                     {
-                        b = true;
+                        bAnyRemoved = true;
                         actionColl.RemoveAt(i);
                         // Table rows are deleted in step with actionColl, so both keep the same
                         // indices. Only the failed actions are saved again.

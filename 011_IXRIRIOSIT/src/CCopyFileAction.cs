@@ -106,7 +106,7 @@ namespace IXRIRIO.SIT
 
             foreach (string strPart in astrParts)
             {
-                string fullPart = strName;
+                string strParent = strName;
                 strName += strPart + "\\";
                 if (!Directory.Exists(strName))
                 {
@@ -115,7 +115,7 @@ namespace IXRIRIO.SIT
                     if (!m_bKeep)
                     {
                         a_AddUninstallActions.Add(new CDirectoryCreatedAction(strPart,
-                        fullPart, m_rm));
+                        strParent, m_rm));
                     }
                     Directory.CreateDirectory(strName);
                     CInstallLog.writeLogLine("creating Directory:" + strName);
@@ -123,18 +123,18 @@ namespace IXRIRIO.SIT
             }
 
             Stream stream = null;
-            FileStream fileShared = null;
+            FileStream targetStream = null;
             try
             {
                 DateTime dtDate;
                 stream = CLoadFile.loadFile(fileName, m_strModuleName, out dtDate);
 
                 // FileShare.None keeps other processes out of the file while it is being written.
-                fileShared = new FileStream(Path.Combine(m_strDestination,
+                targetStream = new FileStream(Path.Combine(m_strDestination,
                         fileName),
                         FileMode.Create,
                         FileAccess.Write,
-                        FileShare.None, //Fix for #1694
+                        FileShare.None,
                         m_copyBuffer.Length);
                 CInstallLog.writeLogLine("copy file:" + fileName + "," + m_strModuleName + " to " + m_strDestination + "\\" + fileName);
                 while (true)
@@ -154,11 +154,11 @@ namespace IXRIRIO.SIT
                     {
                         throw new IOException("Datei " + fileName + " konnte nicht gelesen werden.");
                     }
-                    fileShared.Write(m_copyBuffer, 0, iReadSize);
+                    targetStream.Write(m_copyBuffer, 0, iReadSize);
                 }
 
                 stream.Close();
-                fileShared.Close();
+                targetStream.Close();
 
                 // A failure to set the file times is only logged and does not count as a failed
                 // copy.
@@ -182,9 +182,9 @@ namespace IXRIRIO.SIT
             catch (Exception e)
             {
                 CInstallLog.writeLogLine("copy file exception:" + e.Message);
-                if (fileShared != null)
+                if (targetStream != null)
                 {
-                    fileShared.Close();
+                    targetStream.Close();
                 }
                 if (stream != null)
                 {
@@ -200,10 +200,10 @@ namespace IXRIRIO.SIT
                 DateTime dtDate;
                 stream = CLoadFile.loadFile(fileName, m_strModuleName, out dtDate);
 
-                fileShared = new FileStream(strTempFileName,
+                targetStream = new FileStream(strTempFileName,
                         FileMode.Create,
                         FileAccess.Write,
-                        FileShare.None, //Fix for #1694
+                        FileShare.None,
                         m_copyBuffer.Length);
                 CInstallLog.writeLogLine("copy file to temp (in exception):" + strTempFileName);
                 while (true)
@@ -223,11 +223,11 @@ namespace IXRIRIO.SIT
                     {
                         throw new IOException("Datei " + fileName + " konnte nicht gelesen werden.");
                     }
-                    fileShared.Write(m_copyBuffer, 0, iReadSize);
+                    targetStream.Write(m_copyBuffer, 0, iReadSize);
                 }
 
                 stream.Close();
-                fileShared.Close();
+                targetStream.Close();
                 // Unlike in the main path, errors here are not caught and propagate to the caller.
                 File.SetLastWriteTime(strTempFileName, dtDate);
 

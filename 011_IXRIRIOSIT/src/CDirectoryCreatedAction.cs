@@ -86,7 +86,7 @@ namespace IXRIRIO.SIT
                 catch (Exception e)
                 {
                     CInstallLog.writeLogLine("deleting directory exception:" + e.Message);
-                    CMoveFileEx.DeleteFile(strDir); //Fix windows 8 #1586
+                    CMoveFileEx.DeleteFile(strDir);
                     System.Windows.Forms.MessageBox.Show("CDirectoryCreated uninstall" + strDir+"\r\nException:\r\n"+e.ToString());
                 }
                 // The loop continues upward even when Directory.Delete failed and the delete was
@@ -140,9 +140,9 @@ namespace IXRIRIO.SIT
                     return false;
                 }
             }
-            foreach (string strFile in Directory.GetDirectories(m_strBaseDirectory + "\\" + m_strDirecotry))
+            foreach (string strSubDir in Directory.GetDirectories(m_strBaseDirectory + "\\" + m_strDirecotry))
             {
-                if (!CMoveFileEx.willBeDeleted(strFile))
+                if (!CMoveFileEx.willBeDeleted(strSubDir))
                 {
                     return false;
                 }

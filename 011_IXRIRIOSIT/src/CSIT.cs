@@ -94,21 +94,21 @@ namespace IXRIRIO.SIT
 				}
 				else if((a_strArgs.Length==5) && a_strArgs[0].StartsWith("-dotNetInteropUnreg"))
 				{
-					string strAssemblyName = a_strArgs[1];
-					string strAssemblyFileName = a_strArgs[2];
-					string strVersion = a_strArgs[3];
-					string strToken = a_strArgs[4];
+					string strFileName = a_strArgs[1];
+					string strPath = a_strArgs[2];
+					string strModuleName = a_strArgs[3];
+					string strProjectName = a_strArgs[4];
 
 					CDotNetInteropAction aAction;
 					// "GAC" in place of a file name means the assembly is still in the global
-					// assembly cache, so the constructor taking version and token is used.
-					if(strAssemblyFileName == "GAC")	//then it is still in the gac	GAC is added by CSITForm.cs in deInstaller part
+					// assembly cache, so the constructor taking module and project is used.
+					if(strPath == "GAC")	//then it is still in the gac	GAC is added by CSITForm.cs in deInstaller part
 					{
-						aAction = new CDotNetInteropAction(strAssemblyName, strVersion, strToken, null, 0);
+						aAction = new CDotNetInteropAction(strFileName, strModuleName, strProjectName, null, 0);
 					}
 					else
 					{
-						aAction = new CDotNetInteropAction(strAssemblyName, strAssemblyFileName, null, 0);
+						aAction = new CDotNetInteropAction(strFileName, strPath, null, 0);
 					}
 					aAction.uninstallCallbackNT();
 					return CSIT.RETURN_CODE_OK;
@@ -422,7 +422,7 @@ namespace IXRIRIO.SIT
 		private static bool deleteVersion(string a_strVersionPath)
 		{
 			AssemblyCacheEnum gce = new AssemblyCacheEnum(null);
-			string oNextAssembly = gce.GetNextAssembly();
+			string strNextAssembly = gce.GetNextAssembly();
 			string strDisplayNameToSearch = "";
 			try
 			{
@@ -462,14 +462,14 @@ namespace IXRIRIO.SIT
 				return false;
 			}
 			AssemblyCacheInstallReferenceEnum gcreEnum = null;
-			while(oNextAssembly != null)
+			while(strNextAssembly != null)
 			{
-				if(oNextAssembly.ToString() == strDisplayNameToSearch)
+				if(strNextAssembly == strDisplayNameToSearch)
 				{
-					gcreEnum = new AssemblyCacheInstallReferenceEnum(oNextAssembly.ToString());
+					gcreEnum = new AssemblyCacheInstallReferenceEnum(strNextAssembly);
 					break;
 				}
-				oNextAssembly = gce.GetNextAssembly();
+				strNextAssembly = gce.GetNextAssembly();
 			}
 			bool bRefFound = false;
 			// An assembly not found in the cache enumeration has no references and is deleted.

@@ -597,7 +597,7 @@ namespace IXRIRIO.SIT
 		private void m_ctrlTreeView_AfterCheck(object sender, TreeViewEventArgs e)
 		{
 			//Remove/Insert linked modules
-			if (e.Node.ImageIndex == 2)
+			if (e.Node.ImageIndex == CTriStateTreeView.STATE_CHECKED)
 			{
 				m_Uninstall.checkUnusedModules();
 			}
