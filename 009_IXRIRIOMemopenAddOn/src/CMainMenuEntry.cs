@@ -183,9 +183,9 @@ namespace IXRIRIO.MemopenAddOn
             {
                 // Covers every child, separators included, so each item in Items must be a
                 // FrameworkElement or the cast in this loop throws.
-                foreach (FrameworkElement fra in m_ctrlMemopenMainMenuItem.Items)
+                foreach (FrameworkElement menuElement in m_ctrlMemopenMainMenuItem.Items)
                 {
-                    fra.IsEnabled = !m_applicationRemoteControl.isDeviceConnectionOpen;
+                    menuElement.IsEnabled = !m_applicationRemoteControl.isDeviceConnectionOpen;
                 }
             };
 
