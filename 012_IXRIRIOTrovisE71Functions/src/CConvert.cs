@@ -74,15 +74,15 @@ namespace IXRIRIO.TrovisE71Functions
 				//Icon over state(!) value...just first match
 				for (int i = 0; i < b_anzIcon; i++)
 				{
-					int temp2IconIndex = a_data[b_ind].intValue;
+					int nIconStateValue = a_data[b_ind].intValue;
 					b_ind++;
-					string iconState = a_data[b_ind].Value;
+					string strIconIndex = a_data[b_ind].Value;
 					b_ind++;
 					// First matching state wins; a blank icon text is skipped so the next pair can
 					// still match. A non-numeric icon text throws.
-					if (b_state == temp2IconIndex && iconState.Trim() != "")
+					if (b_state == nIconStateValue && strIconIndex.Trim() != "")
 					{
-						b_result.iconIndex = Int32.Parse(iconState);
+						b_result.iconIndex = Int32.Parse(strIconIndex);
 						break;
 					}
 				}

@@ -374,7 +374,7 @@ namespace IXRIRIO.TrovisE71Functions
 
 			if (m_nMilliseconds >= TRIGGER_INTERVAL)
 			{
-                writeAsync(this.commandTriggerTestmodus, 1);
+                writeAsync(this.commandTriggerTestmodus, ON);
 			}
 		}
 
@@ -524,13 +524,13 @@ namespace IXRIRIO.TrovisE71Functions
 				simulateButtonClick(m_ctrlButtonStangeAusfahren, false);
 				simulateButtonClick(m_ctrlButtonNormierterStellwert, false);
 			    m_nAusstehendeKommunikation++;
-				m_CommunicationAdapter.writeAsync(this.commandZustandStangenbewegung, 1);
+				m_CommunicationAdapter.writeAsync(this.commandZustandStangenbewegung, STANGE_EINFAHREN);
 				this.iconStangeEinfahrenImageSource = iconArrowUP;
 			}
 			else
 			{
                 m_nAusstehendeKommunikation++;
-				m_CommunicationAdapter.writeAsync(this.commandZustandStangenbewegung, 0);
+				m_CommunicationAdapter.writeAsync(this.commandZustandStangenbewegung, NOTHING);
 				this.iconStangeEinfahrenImageSource = iconInactiv;
 			}
 		}
@@ -544,13 +544,13 @@ namespace IXRIRIO.TrovisE71Functions
 				simulateButtonClick(m_ctrlButtonNormierterStellwert, false);
 				this.iconStangeAusfahrenImageSource = iconArrowDown;
 			    m_nAusstehendeKommunikation++;
-				m_CommunicationAdapter.writeAsync(this.commandZustandStangenbewegung, 2);
+				m_CommunicationAdapter.writeAsync(this.commandZustandStangenbewegung, STANGE_AUSFAHREN);
 			}
 			else
 			{
 				this.iconStangeAusfahrenImageSource = iconInactiv;
                 m_nAusstehendeKommunikation++;
-				m_CommunicationAdapter.writeAsync(this.commandZustandStangenbewegung, 0);
+				m_CommunicationAdapter.writeAsync(this.commandZustandStangenbewegung, NOTHING);
 			}
 		}
 
@@ -574,7 +574,7 @@ namespace IXRIRIO.TrovisE71Functions
 			{
 				this.iconNormierterStellwertImageSource = iconInactiv;
                 m_nAusstehendeKommunikation++;
-				m_CommunicationAdapter.writeAsync(this.commandZustandStangenbewegung, 0);
+				m_CommunicationAdapter.writeAsync(this.commandZustandStangenbewegung, NOTHING);
 			}
 		}
 
@@ -667,7 +667,7 @@ namespace IXRIRIO.TrovisE71Functions
 			// Test mode is switched off as the last write before the handlers are detached and the
 			// adapter is disposed, so its result is never processed here.
 			m_nAusstehendeKommunikation++;
-			m_CommunicationAdapter.writeAsync(this.commandTriggerTestmodus, 0);
+			m_CommunicationAdapter.writeAsync(this.commandTriggerTestmodus, OFF);
 
 			// Event abmelden
 			m_CommunicationAdapter.readAsyncResultEvent -= new ReadResultEventHandler(m_CommunicationAdapter_readAsyncResultEvent);

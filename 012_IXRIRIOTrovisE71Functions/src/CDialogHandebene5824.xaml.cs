@@ -505,7 +505,7 @@ namespace IXRIRIO.TrovisE71Functions
             // The invariant string is forced to use a '.' separator, because formatString looks
             // only for '.'.
             string strRegeldifferenz = fRegeldifferenz.ToString().Replace(',', '.');
-            wertRegelabweichungInProzent = formatString(strRegeldifferenz, 1);
+            wertRegelabweichungInProzent = formatString(strRegeldifferenz, LENGTH_BEHIND_COMMA_FOR_PERCENT_VALUES);
         }
 
         /// <summary>

@@ -439,7 +439,7 @@ namespace IXRIRIO.TrovisE71Functions
 				//***************************aufbau des Fensters***********************
 
 				//Stackpanel für die Dialogelemente
-				StackPanel		tackPanelDialog												= new StackPanel();
+				StackPanel		stackPanelDialog												= new StackPanel();
 
 				//Regelkreise
 				GroupBox groupBoxControlLoop												= new GroupBox();
@@ -476,7 +476,7 @@ namespace IXRIRIO.TrovisE71Functions
 				}
 				groupBoxControlLoop.Content													= stackPanelControlLoop;
 				//Gruppe in das Dialog-Stackpanel einfügen
-				tackPanelDialog.Children.Add( groupBoxControlLoop );
+				stackPanelDialog.Children.Add( groupBoxControlLoop );
 				
 				//Binärausgänge
 				GroupBox groupBoxBinaryOutput												= new GroupBox();
@@ -510,7 +510,7 @@ namespace IXRIRIO.TrovisE71Functions
 				}
 				groupBoxBinaryOutput.Content												= stackPanelBinaryOutput;
 				//Gruppe in das Dialog-Stackpanel einfügen
-				tackPanelDialog.Children.Add( groupBoxBinaryOutput );
+				stackPanelDialog.Children.Add( groupBoxBinaryOutput );
 
 				//Analogausgänge
 				GroupBox groupBoxAnalogOutput												= new GroupBox();
@@ -544,12 +544,12 @@ namespace IXRIRIO.TrovisE71Functions
 				}
 				groupBoxAnalogOutput.Content												= stackPanelAnalogOutput;
 				//Gruppe in das Dialog-Stackpanel einfügen
-				tackPanelDialog.Children.Add( groupBoxAnalogOutput );
+				stackPanelDialog.Children.Add( groupBoxAnalogOutput );
 
 
 				//Cyklisches Lesen der Werte starten
 				communicationAdapter.startCyclicReading();
-				l_objDialog.m_ctrlManualLevelMainBorder.Child				= tackPanelDialog;
+				l_objDialog.m_ctrlManualLevelMainBorder.Child				= stackPanelDialog;
 
 				l_objDialog.ShowDialog();
 				return result;
@@ -671,14 +671,13 @@ namespace IXRIRIO.TrovisE71Functions
 			{
 				return false;
 			}
-			int time = a_data[0].intValue;
+			int nPackedDate = a_data[0].intValue;
 
-			// The packed value is decoded the same way as the time, with the high byte and low
-			// byte passed to the dialog as hours and minutes.
-			int hours = time >> 8;
-			int minutes = time & 0xFF;
+			// The packed value holds the day in the high byte and the month in the low byte.
+			int nDay = nPackedDate >> 8;
+			int nMonth = nPackedDate & 0xFF;
 
-			CSummerOperationDialog l_objDialog = new CSummerOperationDialog(a_data[0].name, hours, minutes)
+			CSummerOperationDialog l_objDialog = new CSummerOperationDialog(a_data[0].name, nDay, nMonth)
 			{
 				Icon = System.Windows.Application.Current.MainWindow.Icon,
 				Owner = System.Windows.Application.Current.Windows.Cast<Window>().FirstOrDefault(w => w.IsActive)

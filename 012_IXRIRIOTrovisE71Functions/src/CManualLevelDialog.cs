@@ -1317,9 +1317,9 @@ namespace IXRIRIO.TrovisE71Functions {
                 // The divisor is recorded so the absolute feedback write can multiply it back into
                 // raw device units.
                 m_nTeilerfaktor = m_nStellungsmeldungsMultiplikator;
-                double a_fValue = a_ReadEventArgs.doubleValue / m_nStellungsmeldungsMultiplikator;
-                string a_strValue = a_fValue.ToString(CultureInfo.InvariantCulture);
-                valueValvePositionFeedbackVolt = formatString(a_strValue, LENGTH_BEHIND_COMMA_FOR_PERCENT_VALUES);
+                double fValue = a_ReadEventArgs.doubleValue / m_nStellungsmeldungsMultiplikator;
+                string strValue = fValue.ToString(CultureInfo.InvariantCulture);
+                valueValvePositionFeedbackVolt = formatString(strValue, LENGTH_BEHIND_COMMA_FOR_PERCENT_VALUES);
             } // end of if statement
 
             // Any non-zero status marks the activation as successful.
@@ -1381,16 +1381,16 @@ namespace IXRIRIO.TrovisE71Functions {
             // early answers sent before the device reacts do not undo the operator's click.
             if (a_ReadEventArgs.item == commandFreigabeStangenbewegung) {
 
-                bool fDialogEingeschaltetDurchBenutzer = false;
+                bool bDialogEingeschaltetDurchBenutzer = false;
 
                 if (m_nMillisekundenNachHandebeneStangenverstellungAktivierung > REAKTIONSINTERVALL_NACH_HANDEBENEN_AKTIVIERUNG) {
-                    fDialogEingeschaltetDurchBenutzer = true;
+                    bDialogEingeschaltetDurchBenutzer = true;
                 } // end of if statement
 
                 // The controls are locked if the device reports the release as off, or if this
                 // dialog has not requested it.
                 if (a_ReadEventArgs.Value == HANDEBENE_DEAKTIVIERT || !m_bHandebeneStangenverstellungAktiviert) {
-                    if (fDialogEingeschaltetDurchBenutzer) {
+                    if (bDialogEingeschaltetDurchBenutzer) {
                         m_ctrlCheckBoxStangenverstellungAktiv.IsChecked = false;
                     } // end of if statement
 
@@ -1432,14 +1432,14 @@ namespace IXRIRIO.TrovisE71Functions {
             // operation-level status check.
             if (a_ReadEventArgs.item == commandFreigabeStellungsmeldung) {
 
-                bool fDialogEingeschaltetDurchBenutzer = false;
+                bool bDialogEingeschaltetDurchBenutzer = false;
 
                 if (m_nMillisekundenNachHandebeneStellungsmeldungAktivierung > REAKTIONSINTERVALL_NACH_HANDEBENEN_AKTIVIERUNG) {
-                    fDialogEingeschaltetDurchBenutzer = true;
+                    bDialogEingeschaltetDurchBenutzer = true;
                 } // end of if statement
 
                 if (a_ReadEventArgs.Value == HANDEBENE_DEAKTIVIERT || !m_bHandebeneStellungsmeldungAktiviert) {
-                    if (fDialogEingeschaltetDurchBenutzer) {
+                    if (bDialogEingeschaltetDurchBenutzer) {
                         m_ctrlCheckBoxStellungsmeldungAktiv.IsChecked = false;
                     } // end of if statement
 
@@ -1458,15 +1458,15 @@ namespace IXRIRIO.TrovisE71Functions {
             // This follows the same confirm-or-revert rule for the binary output release.
             if (a_ReadEventArgs.item == commandFreigabeBinaerausgang) {
 
-                bool fDialogEingeschaltetDurchBenutzer = false;
+                bool bDialogEingeschaltetDurchBenutzer = false;
 
                 if (m_nMillisekundenNachHandebeneAusgaengeAktivierung > REAKTIONSINTERVALL_NACH_HANDEBENEN_AKTIVIERUNG) {
-                    fDialogEingeschaltetDurchBenutzer = true;
+                    bDialogEingeschaltetDurchBenutzer = true;
                 } // end of if statement
 
                 if (a_ReadEventArgs.Value == HANDEBENE_DEAKTIVIERT || !m_bHandebeneBinaerausgangAktiviert) {
 
-                    if (fDialogEingeschaltetDurchBenutzer) {
+                    if (bDialogEingeschaltetDurchBenutzer) {
                         m_ctrlCheckBoxAusgaengeAktiv.IsChecked = false;
                     } // end of if statement
 

@@ -169,27 +169,27 @@ namespace IXRIRIO.TrovisE71Functions
         protected static void onDecimalPlacesChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
 
-            CNumericSlider cnumericsilder = (CNumericSlider)o;
-            cnumericsilder.m_numberFormatConverter.decimalPlaces = (int)e.NewValue;
-            cnumericsilder.updateRealMinStepSize();
+            CNumericSlider slider = (CNumericSlider)o;
+            slider.m_numberFormatConverter.decimalPlaces = (int)e.NewValue;
+            slider.updateRealMinStepSize();
         }
 
         protected static void onMinStepSizeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            CNumericSlider cnumericsilder = (CNumericSlider)o;
-            cnumericsilder.updateRealMinStepSize();
+            CNumericSlider slider = (CNumericSlider)o;
+            slider.updateRealMinStepSize();
         }
 
         protected static void onValueChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            CNumericSlider cnumericslider = (CNumericSlider)o;
-            cnumericslider.onValueChanged();
+            CNumericSlider slider = (CNumericSlider)o;
+            slider.onValueChanged();
         }
 
         protected static void onHasValidValueChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            CNumericSlider cnumericslider = (CNumericSlider)o;
-            cnumericslider.onHasValidValueChanged();
+            CNumericSlider slider = (CNumericSlider)o;
+            slider.onHasValidValueChanged();
 
         }
 
@@ -221,29 +221,29 @@ namespace IXRIRIO.TrovisE71Functions
 
         protected static void onRangeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            CNumericSlider cslider = (CNumericSlider)o;
+            CNumericSlider slider = (CNumericSlider)o;
 
             // Range values are pushed into the inner Slider, which cannot handle infinite bounds.
-            if (double.IsInfinity(cslider.Maximum) || double.IsInfinity(cslider.Minimum))
+            if (double.IsInfinity(slider.Maximum) || double.IsInfinity(slider.Minimum))
             {
                 throw new ArgumentOutOfRangeException("Ranges are not allowed to be infinite. Use double.MinValue/MaxValue instead.");
             }
 
-            cslider.m_ctrlSlider.Minimum = cslider.Minimum;
-            cslider.m_ctrlSlider.Maximum = cslider.Maximum;
+            slider.m_ctrlSlider.Minimum = slider.Minimum;
+            slider.m_ctrlSlider.Maximum = slider.Maximum;
 
             // A range reaching double.MaxValue or double.MinValue is treated as open; the slider
             // is hidden and only the text box is usable.
-            if (cslider.Maximum == double.MaxValue || cslider.Minimum == double.MinValue)
+            if (slider.Maximum == double.MaxValue || slider.Minimum == double.MinValue)
             {
-                cslider.m_ctrlSlider.Visibility = Visibility.Hidden;
+                slider.m_ctrlSlider.Visibility = Visibility.Hidden;
             }
             else
             {
-                cslider.m_ctrlSlider.Visibility = Visibility.Visible;
+                slider.m_ctrlSlider.Visibility = Visibility.Visible;
                 // LargeChange is only updated for a visible slider; for an open range the span
                 // would overflow.
-                cslider.updateLargeStep(); //changing the ranges could change the large step as well
+                slider.updateLargeStep(); //changing the ranges could change the large step as well
             }
 
         }

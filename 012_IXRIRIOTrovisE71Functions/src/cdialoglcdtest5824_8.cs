@@ -302,10 +302,10 @@ namespace IXRIRIO.TrovisE71Functions
                 return; 
             } 
             string strMeldung = a_EventArgs.error.Substring( 0, nIndex );
-            string strVendor = a_EventArgs.error.Substring( nIndex, a_EventArgs.error.Length - nIndex );
+            string strDetails = a_EventArgs.error.Substring( nIndex, a_EventArgs.error.Length - nIndex );
 
             m_MessageBoxProvider.Show( strMeldung, 
-                                       strVendor, 
+                                       strDetails, 
                                        CTrovisE71LanguageManager.ressourceManager.getString( "strMessageBoxFehlerTitel" ), 
                                        IXRIRIO.TV4Interfaces.ProviderMessageBoxButtons.OK, 
                                        IXRIRIO.TV4Interfaces.ProviderMessageBoxIcon.Error, 

@@ -96,21 +96,21 @@ namespace IXRIRIO.TrovisE71Functions.DistrictHeating
                 return "---";
             }
             
-            var returnValue = CTimeProgramCodec.convertHexStringToBoolList(hexBitArray);
-            var boolList = CTimeProgramCodec.convertBoolListToDisplayStringList(returnValue);
-            if (boolList == null || boolList.Count == 0)
+            var bits = CTimeProgramCodec.convertHexStringToBoolList(hexBitArray);
+            var displayStrings = CTimeProgramCodec.convertBoolListToDisplayStringList(bits);
+            if (displayStrings == null || displayStrings.Count == 0)
                 return string.Empty;
 
             //Ausgabe der Datumsangabe als Liste
 
             string text = string.Empty;
             // Joins the entries with "; ", and no separator comes before the first one.
-            foreach (string bool_item in boolList)
+            foreach (string strDisplay in displayStrings)
             {
                 if (text != string.Empty)
                     text += "; ";
 
-                text += bool_item;
+                text += strDisplay;
             }
 
             return text;
