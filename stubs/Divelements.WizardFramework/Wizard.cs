@@ -70,7 +70,6 @@ namespace Divelements.WizardFramework
                         return;
                     }
                 }
-                WizardPageBase oldPage = m_selectedPage;
                 m_selectedPage = value;
                 foreach (Control control in Controls)
                 {

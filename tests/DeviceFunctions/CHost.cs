@@ -36,7 +36,7 @@ namespace IXRIRIO.Tests.DeviceFunctions
 
         public TTV4Action getAction() { return action; }
 
-        public ProviderMessageBoxResultEx Show(string a_strText, string a_strCaption, ProviderMessageBoxButtons a_buttons, ProviderMessageBoxIcon a_icon) { return Show(a_strText, null, a_strCaption, a_buttons, a_icon, 0); }
+        public ProviderMessageBoxResultEx Show(string a_strText, string a_strCaption, ProviderMessageBoxButtons a_buttons, ProviderMessageBoxIcon a_icon) { return Show(a_strText, null, a_strCaption, a_buttons, a_icon, ProviderMessageBoxDefaultButton.Button1); }
         public ProviderMessageBoxResultEx Show(string a_strText, string a_strCaption, ProviderMessageBoxButtons a_buttons, ProviderMessageBoxIcon a_icon, ProviderMessageBoxDefaultButton a_defaultButton) { return Show(a_strText, null, a_strCaption, a_buttons, a_icon, a_defaultButton); }
         public ProviderMessageBoxResultEx Show(string a_strText, string a_strDetail, string a_strCaption, ProviderMessageBoxButtons a_buttons, ProviderMessageBoxIcon a_icon, ProviderMessageBoxDefaultButton a_defaultButton) { shownMessages.Add(a_strDetail); return ProviderMessageBoxResultEx.OK; }
         public ProviderMessageBoxResultEx Show(string a_strText, string a_strDetail, string a_strCaption, string[] a_buttonTexts, ProviderMessageBoxIcon a_icon, ProviderMessageBoxDefaultButton a_defaultButton) { shownMessages.Add(a_strDetail); return ProviderMessageBoxResultEx.Button1; }

@@ -18,9 +18,9 @@ namespace IXRIRIO.Tests.DeviceFunctions
         public void hexProgramReadsLeftToRightHighestBitFirst()
         {
             IList<bool> states = CTimeProgramCodec.convertHexStringToBoolList("8000000000000000000000F1");
-            Assert.Equal(96, states.Count);
+            Assert.Equal(CTimeProgramCodec.QUARTER_HOURS_PER_DAY, states.Count);
             Assert.True(states[0]);
-            Assert.Equal(new[] { 0, 88, 89, 90, 91, 95 }, Enumerable.Range(0, 96).Where(i => states[i]).ToArray());
+            Assert.Equal(new[] { 0, 88, 89, 90, 91, 95 }, Enumerable.Range(0, CTimeProgramCodec.QUARTER_HOURS_PER_DAY).Where(i => states[i]).ToArray());
             Assert.Equal("8000000000000000000000F1", CTimeProgramCodec.convertBoolListToHexString(states));
             Assert.Equal("0F", CTimeProgramCodec.convertBoolListToHexString(new[] { false, false, false, false, true, true, true, true }));
         }
@@ -51,7 +51,7 @@ namespace IXRIRIO.Tests.DeviceFunctions
         {
             SortedList<int, int> switchPoints = new SortedList<int, int>() { { -4, 2 }, { 50, 40 }, { 94, 120 } };
             IList<bool> states = CTimeProgramCodec.convertOnOffSwitchPointsToBoolList(switchPoints);
-            Assert.Equal(new[] { 0, 1, 94, 95 }, Enumerable.Range(0, 96).Where(i => states[i]).ToArray());
+            Assert.Equal(new[] { 0, 1, 94, 95 }, Enumerable.Range(0, CTimeProgramCodec.QUARTER_HOURS_PER_DAY).Where(i => states[i]).ToArray());
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using Divelements.WizardFramework;
 using ICSharpCode.SharpZipLib.Zip;
 using IXRIRIO.ResourceManager;
 using IXRIRIO.SIT;
+using IXRIRIO.TriStateTreeView;
 using IXRIRIO.TurboDataSet;
 using Microsoft.Win32;
 using Xunit;
@@ -231,19 +232,19 @@ namespace IXRIRIO.Tests.SIT
             Assert.Equal(0, uninstall.getUninstallActionCount());
             // removing the application that the kept tool needs is taken back
             TreeNode app = uninstall.rootNode.Nodes[0];
-            app.ImageIndex = 2;
+            app.ImageIndex = CTriStateTreeView.STATE_CHECKED;
             uninstall.checkUnusedModules();
             Assert.Equal("111", states());
             // without the tool, the application goes, and with it the hidden shared module it used
-            uninstall.rootNode.Nodes[1].ImageIndex = 2;
+            uninstall.rootNode.Nodes[1].ImageIndex = CTriStateTreeView.STATE_CHECKED;
             uninstall.checkUnusedModules();
-            app.ImageIndex = 2;
+            app.ImageIndex = CTriStateTreeView.STATE_CHECKED;
             uninstall.checkUnusedModules();
             uninstall.afterModuleCheck();
             Assert.Equal("222", states());
-            Assert.Equal(2, uninstall.rootNode.ImageIndex);
+            Assert.Equal(CTriStateTreeView.STATE_CHECKED, uninstall.rootNode.ImageIndex);
             // keeping the tool keeps what it needs, all the way down
-            uninstall.rootNode.Nodes[1].ImageIndex = 1;
+            uninstall.rootNode.Nodes[1].ImageIndex = CTriStateTreeView.STATE_UNCHECKED;
             uninstall.uncheckNeededModules();
             uninstall.afterModuleCheck();
             Assert.Equal("111", states());

@@ -92,7 +92,7 @@ namespace IXRIRIO.BaseResourceManager
         /// </summary>
         public string getString(string a_strKey)
         {
-            return getString(a_strKey, false) ?? MISSING_MARKER + a_strKey;
+            return getString(a_strKey, false);
         }
 
         /// <summary>
