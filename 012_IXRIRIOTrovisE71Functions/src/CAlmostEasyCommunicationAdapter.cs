@@ -74,8 +74,7 @@ namespace IXRIRIO.TrovisE71Functions
             {
                 return;
             }
-            m_nCyclicReadingItemIndex = ((m_nCyclicReadingItemIndex == (m_cyclicReadingItemsList.Count - 1)) ? 0 : m_nCyclicReadingItemIndex + 1);
-            m_easyCommunicationAdapter.readAsync(m_cyclicReadingItemsList[m_nCyclicReadingItemIndex]);
+            readNextCyclicItem();
         }
 
         private void m_easyCommunicationAdapter_writeAsyncResultEvent(object a_Sender, IXRIRIO.TV4Interfaces.IWriteItemEventArg a_EventArgs)
@@ -111,6 +110,11 @@ namespace IXRIRIO.TrovisE71Functions
                     break;
                 }
             }
+            readNextCyclicItem();
+        }
+
+        private void readNextCyclicItem()
+        {
             // Wraps to the start after the last item: with 4 items the index runs 0,1,2,3,0.
             m_nCyclicReadingItemIndex = ((m_nCyclicReadingItemIndex == (m_cyclicReadingItemsList.Count - 1)) ? 0 : m_nCyclicReadingItemIndex + 1);
             m_easyCommunicationAdapter.readAsync(m_cyclicReadingItemsList[m_nCyclicReadingItemIndex]);            
