@@ -337,11 +337,10 @@ namespace IXRIRIO.CommonWPFControls
       }
       else if (e.Key == Key.Escape)
       {
-        // Edit mode ends before the old text is restored, so the endEdit handlers still see the
-        // edited text.
-        isInEditMode = false;
-        // m_strOldText is set each time edit mode starts.
+        // The old text is restored before edit mode ends, so the endEdit handlers see the
+        // cancelled edit undone. m_strOldText is set each time edit mode starts.
         text = m_strOldText;
+        isInEditMode = false;
         e.Handled = true;
       }
     }
