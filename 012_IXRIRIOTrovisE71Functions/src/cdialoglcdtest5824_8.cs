@@ -392,9 +392,11 @@ namespace IXRIRIO.TrovisE71Functions
         protected void m_ctrlLCDTestButtonSchliessen_Click( object a_oSender, RoutedEventArgs a_EventArgs ) 
         { 
             // beim Schließen des Fensters muss der Status wieder auf Segmenttest aus gesetzt werden, da evtl. vorher
-            // alle Segmente eingeschaltet waren.
+            // alle Segmente eingeschaltet waren. The test mode set active on load is switched off
+            // as well, even when no segment command was chosen.
             if ( m_AktuellerStatus != TLCDStatus5824_8.segmentUndTastenTestBeenden ||
-                 m_UnquittierterStatus != TLCDStatus5824_8.segmentUndTastenTestBeenden )
+                 m_UnquittierterStatus != TLCDStatus5824_8.segmentUndTastenTestBeenden ||
+                 m_bTestmodusAktivGesetzt )
             {
                 // Both writes are queued before DialogResult closes the window, and Window_Closing
                 // then waits for their acknowledgements.
