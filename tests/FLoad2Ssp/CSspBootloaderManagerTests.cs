@@ -71,6 +71,12 @@ namespace IXRIRIO.Tests.FLoad2Ssp
                 Assert.Equal("5.20", infos[0].bootloaderVersionString);
                 Assert.Equal(0, infos[0].firmwareDescriptionsRepository.count);
                 Assert.Equal(new uint[] { 0x100000, 0x101000 }, Array.ConvertAll(new List<CSspFirmwareDescription>(infos[1].firmwareDescriptionsRepository).ToArray(), d => d.startAddress));
+                // A count past the last description the device holds: the failed read ends the list.
+                device.targets[1].descriptions[0].areasCount = 5;
+                CSspEntireFirmwareDescriptionsReadingCommand command = new CSspEntireFirmwareDescriptionsReadingCommand(manager, 5);
+                command.process();
+                Assert.Equal(4, command.firmwareDescriptionsRepository.count);
+                Assert.False(command.firmwareDescriptionsRepository.isValid);
             }
         }
 

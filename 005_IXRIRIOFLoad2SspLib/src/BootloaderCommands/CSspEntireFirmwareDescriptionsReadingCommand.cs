@@ -108,6 +108,14 @@ namespace IXRIRIO.FLoad2SspLib.BootloaderCommands
 							new CSspFirmwareDescriptionReadingCommand( bootloaderCommandActions, i + 1 );
 						dauFirmwareDescription.process();
 
+						// A failed read marks the repository invalid, like an exception, and adds no
+						// empty description.
+						if( dauFirmwareDescription.isFailed )
+						{
+							firmwareDescriptionsRepository.isValid = false;
+							break;
+						}
+
 						firmwareDescriptionsRepository.add( dauFirmwareDescription.readFirmwareDescription );
 					}
 				}
